@@ -59,14 +59,13 @@ namespace WelbeTix
 		}
 
 		/// <summary>
-		/// If no file exists at aString, it is still opened as a path by StreamReader, so a missing
-		/// path fails there and not with the parser's own message.
+		/// If no file exists at aString, the string itself is read as the text to parse.
 		/// </summary>
 		public CSParser(string aString)
 		{
 			if (!this.isTokenizable(new FileInfo(aString)))
 			{
-				tokenizer = new StreamTokenizer(new StreamReader(aString));
+				tokenizer = new StreamTokenizer(new StringReader(aString));
 			}
 		}
 

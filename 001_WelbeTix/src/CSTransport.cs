@@ -77,7 +77,7 @@ namespace WelbeTix
 			}
 			else
 			{
-				pageContent = System.Convert.ToString(CS16Coder.decodeUnzipBuffer(pageContent));
+				pageContent = new String(SupportClass.ToCharArray(SupportClass.ToByteArray(CS16Coder.decodeUnzipBuffer(pageContent))));
 				
 				CSResponse returnResponse = new CSResponse(pageContent);
 				
