@@ -14,6 +14,9 @@ namespace GalsaLix
 {
 	public class Billing
 	{
+		// Result codes of CheckLicense/getLocations: 0 empty answer, 1 success, 2 no connection
+		public enum RESPID { NULLAPIRESP = 0, OK = 1, INSTALLED = 3 }
+
 		private System.Diagnostics.EventLog eventLog1 = new System.Diagnostics.EventLog();
 		private string apiHolding = string.Empty;
 		
@@ -24,6 +27,9 @@ namespace GalsaLix
 		//----------------------------------------------------------
 		private static byte[] key = ASCIIEncoding.UTF8.GetBytes("KEY_PLACEHOLDER_24_BYTES");
 		private static byte[] iv = ASCIIEncoding.UTF8.GetBytes("IV_PLACE");
+
+		// Server address: appSettings key "BillingApiUrl" of the calling program's config file, else the built-in one
+		private static string ApiUrl = System.Configuration.ConfigurationManager.AppSettings["BillingApiUrl"] ?? "https://api.billing-service.example/bapi/";
 
 		private static Dictionary<string, string> ApiResults = new Dictionary<string, string>();
 		private static Dictionary<string, string> HttpParams = new Dictionary<string, string>();
@@ -313,7 +319,7 @@ namespace GalsaLix
 		{//==============================================================
 			try
 			{
-				XmlNode myNode = getXML("https://api.billing-service.example/bapi/?f=" + EncodeTo64(Func) + "&time=" + EncodeTo64(DateTime.Now.ToString("dd/MM/yyyy-hh:mmtt")) + parseParamsToHttp(apiHolding));
+				XmlNode myNode = getXML(ApiUrl + "?f=" + EncodeTo64(Func) + "&time=" + EncodeTo64(DateTime.Now.ToString("dd/MM/yyyy-hh:mmtt")) + parseParamsToHttp(apiHolding));
 				XmlNodeReader myReader = new XmlNodeReader(myNode);
 				int cNum = myNode.ChildNodes.Count;
 				string returnValue = string.Empty;
