@@ -143,7 +143,7 @@ namespace ServTermInstall
                 locnId = RegAccess.Get("LocnId");
 
 
-                string[] keys = AltaRegKey.SubKeys();
+                string[] keys = GaltenixRegKey.SubKeys();
                 if (keys != null)
                 {
                     for (int i = 0; i < keys.Length; i++)
@@ -151,7 +151,7 @@ namespace ServTermInstall
                         int sidPos;
                         string str, key = keys[i];
                         string lckey = key.ToLower();
-                        AltaRegKey.ReadKey(key, out str);
+                        GaltenixRegKey.ReadKey(key, out str);
                         keypairs.Add(new RegKeyPair(key, str));
                         // Registry tags are matched by substring; the key must hold "hu_serv"
                         // after at least one character, because IndexOf must return a value above
@@ -287,7 +287,7 @@ namespace ServTermInstall
             resStr = "";
             try
             {
-                holder.SetAltaID(altaId);
+                holder.SetGaltenixID(altaId);
                 holder.SetSoftType(softwareTypeStr);
                 holder.SetApiKey(apiKey);
                 holder.SetSID(serviceTag);
@@ -385,7 +385,7 @@ namespace ServTermInstall
                 barrier = 10;
                 string oldHID = serviceTag;
                 barrier = 20;
-                holder.SetAltaID(altaId);
+                holder.SetGaltenixID(altaId);
                 barrier = 30;
                 holder.SetSoftType(softwareType);
                 barrier = 40;
@@ -503,7 +503,7 @@ namespace ServTermInstall
                 barrier = 10;
                 logger.Debug(" *INSTALL*:" + theAltaId+ " "+MaskSecret(theApiKey)+" (" + softwareType + ") Locn="+locnId);
                 barrier = 20;
-                holder.SetAltaID(theAltaId);
+                holder.SetGaltenixID(theAltaId);
                 barrier = 30;
                 holder.SetSoftType(softwareType);
                 barrier = 40;
@@ -530,7 +530,7 @@ namespace ServTermInstall
                     // tag starting with "hula", in any case.
                     if (!string.IsNullOrEmpty(serviceTag) && serviceTag.ToLower().StartsWith("hula"))
                     {
-                        holder.SetAltaID(theAltaId);
+                        holder.SetGaltenixID(theAltaId);
                         holder.SetSID(serviceTag);
                         holder.SetSoftType(softwareType);
                         holder.SetApiKey(theApiKey);
@@ -639,7 +639,7 @@ namespace ServTermInstall
          * on the second pass, when checking the devices (9,15,16,10, 1) those get initial api_error code of 202.   we found that we can follow 500   
          * with the check on software 1.   the api_msg and status are 202.  the message correctly states UNREGISTERED COMPUTER */
                 String serviceTag = findServiceTagForSoftwareType(softwareType);
-                holder.SetAltaID(altaId);
+                holder.SetGaltenixID(altaId);
                 holder.SetSID(serviceTag);
                 holder.SetSoftType(softwareType);
                 holder.SetApiKey(apiKey);
@@ -775,7 +775,7 @@ namespace ServTermInstall
             try
             {
                 this.ReadRegData();
-                holder.SetAltaID(mAltaId);
+                holder.SetGaltenixID(mAltaId);
                 holder.SetApiKey(mApiKey);
                 holder.GetHID();    // returns hid, but we just needs it to initialize api msg
                 logger.Debug("addlocation:" + mAltaId + ":" + MaskSecret(mApiKey) + ":" + newLocation);
@@ -851,7 +851,7 @@ namespace ServTermInstall
                 if (string.IsNullOrEmpty(regKeyStrAltaId)) regKeyStrAltaId = altaId;
                 if (string.IsNullOrEmpty(regKeyStrApiKey)) regKeyStrApiKey = apiKey;
                 if (string.IsNullOrEmpty(softwareTypeStr)) softwareTypeStr = serverIdType;
-                holder.SetAltaID(regKeyStrAltaId);
+                holder.SetGaltenixID(regKeyStrAltaId);
                 holder.SetSoftType(softwareTypeStr);
                 holder.SetApiKey(regKeyStrApiKey);
                 logger.Debug(String.Format("GetLocn:{0}!{1}:{2}", regKeyStrAltaId, softwareTypeStr, MaskSecret(regKeyStrApiKey)));

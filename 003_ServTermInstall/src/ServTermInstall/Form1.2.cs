@@ -6,7 +6,6 @@ using System.IO.Compression;
 using System.IO;
 using TalroLor;
 using log4net;
-using GaltenixAuth;
 using System.ServiceProcess;
 using Microsoft.Win32;
 
@@ -288,6 +287,36 @@ namespace ServTermInstall
             return retPass;
         }
 
+        private String GetRetypedUserPassword()
+        {
+            String retPass;
+            if (IsServerInstallMode())
+                retPass = GetPosUserRetypedPassword();
+            else
+                retPass = tbHulaPosPass4.Text.Trim();
+            return retPass;
+        }
+
+        private String GetAltaId()
+        {
+            String rslt;
+            if (cbAdvanced.Checked)
+                rslt = tbGaltenixId.Text.Trim();
+            else
+                rslt = tbGaltenixId2.Text.Trim();
+            return rslt;
+        }
+
+        private String GetApiKey()
+        {
+            String rslt;
+            if (cbAdvanced.Checked)
+                rslt = tbGaltenixKey.Text.Trim();
+            else
+                rslt = tbGaltenixKey2.Text.Trim();
+            return rslt;
+        }
+
         private String GetTermNo()
         {
             String rslt;
@@ -381,6 +410,47 @@ namespace ServTermInstall
                     "\nYou must run the server setup first\n" +
                     "You must create the POS User with the same password\n  that you used on the server");
                 MyMessages.LogMsg("ConnectToT1():" + err.Message);
+            }
+            return rslt;
+        }
+
+        /// <summary>
+        /// Maps the server's application share as ConnectToT1 does and takes the license id, api
+        /// key and location from the install data the server install left there
+        /// (install\install.dat). Returns the ConnectToT1 code, or 0 when the data cannot be read.
+        /// </summary>
+        private int AutoConnectToT1(String posUserPassword)
+        {
+            String shareName = Hula.Paths.AppFolderShareName;
+            int rc = ConnectToT1(shareName);
+            if (rc < 1) return rc;
+            int rslt = rc;
+            try
+            {
+                String datName = Hula.Paths.AppRemoteShareName(GetT1Name()) + "\\install\\install.dat";
+                xHexdIni srvIni = new xHexdIni();
+                if (srvIni.ReadIni(datName, true) && srvIni.isLoaded())
+                {
+                    mAltaId = srvIni.IniReadValue("ACONN", "ALTAID");
+                    mAltaKey = srvIni.IniReadValue("ACONN", "APK");
+                    mLocnStr = srvIni.IniReadValue("ACONN", "LOCN");
+                    mLocnName = srvIni.IniReadValue("ACONN", "LOCA_NAME");
+                    logger.Debug("Server license data:" + mAltaId + ":***:" + mLocnStr + ":" + mLocnName);
+                }
+                else
+                {
+                    MyMessages.ErrMsg("Cannot read the server install data:" + datName);
+                    rslt = 0;
+                }
+            }
+            catch (Exception err)
+            {
+                MyMessages.LogMsg("AutoConnectToT1():" + err.Message);
+                rslt = 0;
+            }
+            finally
+            {
+                if (rc == 1 || rc == 3) DisconnectFromT1(shareName);
             }
             return rslt;
         }
@@ -885,7 +955,7 @@ namespace ServTermInstall
             String passCode = BralaVel.GaltenixRegKey.GenerateSqlPass();
             String pgSqlAppName;
             pgSqlAppName = "POSTGRES";
-            String pgSqlExePath = TalroLor.MyIO.GetPostgresExePath();
+            String pgSqlExePath = TalroLor.MyIO.GetPostgresExePath('\0');
             // A missing path, or one shorter than five characters, counts as no PostgreSQL
             // installed.
             if (pgSqlExePath == null || pgSqlExePath.Length < 5)

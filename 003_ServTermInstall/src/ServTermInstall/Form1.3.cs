@@ -134,6 +134,45 @@ namespace ServTermInstall
         private int indexRestType = -1;
         private System.ComponentModel.IContainer components = null;
 
+        private static readonly ILog logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        public const int MAX_FREE_TERMNUM = 99;         // highest terminal number of a free license
+
+        internal static Form1 myform = null;            // this is used to close the form from any of the dialogs
+        private static ServerSetup instance = null;
+        private static string appRootDir = null;        // all folder names end with a slash
+        internal string outPath = null;
+        private string dataRootDir = null;
+        private string repoRootExe = null;
+        private string repoRootTemplate = null;
+        internal static string imageDestDir = null;     // downloaded slideshow pictures
+        private string unzippedDir = "unzipped";        // subfolder of outPath the packages unzip into
+        internal string quietInstallStr = " /qb";       // msiexec basic UI, no questions; cleared by -showmsi
+        private string szCompileDtTm = File.GetLastWriteTime(System.Reflection.Assembly.GetExecutingAssembly().Location).ToString("yyyy-MM-dd HH:mm");
+
+        private bool setupFailed = false;
+        private bool inSetup = false;                   // an install or uninstall is running
+        private bool doingInit = true;                  // Form1_Load is still filling in the controls
+        private bool inStatusMsg = false;
+        private bool terminateApp = false;
+
+        private static bool isWin7 = false;
+        private bool isWinXP = false;
+        private bool is64Bit = false;
+        private static List<string> installedApps = null;
+        private static bool doesPGSQLExist = false;     // psql.exe was found
+
+        private string origComputerName = "";
+        private string[] origIPAddresses = null;
+        private string[] origDNSAddresses = null;
+        private string networkJoinType = "";
+        private string networkJoinName = "";
+        private bool isJoinTypeWorkGroup = false;
+
+        private Label pPBar = null;                     // the label the progress bar is drawn on
+        private Rectangle progressRect;
+        private Point progressOrigin;
+        private int progressHt = 0;
+
         #region INITIAL
         public Form1()
         {
@@ -249,7 +288,7 @@ namespace ServTermInstall
                 {
                     break;
                 }
-                if (!AskYesNo("Operation has timed out.\nPlease check your internet connection\nRetry?",""))
+                if (!MyMessages.GetYesNoPrompt("Operation has timed out.\nPlease check your internet connection\nRetry?",""))
                 {
                     break;
                 }
@@ -313,7 +352,7 @@ namespace ServTermInstall
                 }
                 if (badUrl)
                 {
-                    if (AskYesNo("Download error.\nRetry?",""))
+                    if (MyMessages.GetYesNoPrompt("Download error.\nRetry?",""))
                         continue;
                 }
                 break;
@@ -754,7 +793,7 @@ namespace ServTermInstall
 
         #region DOWNLOADS
 
-        private int DownloadGenericAsynch(string fname, string header)
+        internal int DownloadGenericAsynch(string fname, string header)
         {
             int ret = -1;
             try
@@ -897,7 +936,7 @@ namespace ServTermInstall
             }
             else
             {
-                p = AltaRegKey.GenerateSqlPass();
+                p = GaltenixRegKey.GenerateSqlPass();
 
                 if (String.IsNullOrEmpty(p))
                 {          // NO REGISTRY THEN use the default from when this was first designed
@@ -907,7 +946,7 @@ namespace ServTermInstall
                 {
                     if (string.IsNullOrEmpty(tempSqlPassType))
                     {   // does it work? if no use the default.. this is here to do a single  test for None entered
-                        string mysql = MyIO.GetPostgresExePath();
+                        string mysql = MyIO.GetPostgresExePath('\0');
                         if (!MyIO.DoesFileExist(mysql))
                         {
                             p = defaPostgresRootPass;
@@ -1021,15 +1060,15 @@ namespace ServTermInstall
         {
             if (!cbAdvanced.Checked)
             {
-                mAltaId = tbAltaId2.Text.Trim();
-                mAltaKey = tbAltaKey2.Text.Trim();
+                mAltaId = tbGaltenixId2.Text.Trim();
+                mAltaKey = tbGaltenixKey2.Text.Trim();
                 mPosUserPassword = tbPosUserPassword2.Text.Trim();
                 mRetypedPassword = tbRetypedPassword2.Text.Trim();
             }
             else
             {
-                mAltaId = tbAltaId.Text.Trim();
-                mAltaKey = tbAltaKey.Text.Trim();
+                mAltaId = tbGaltenixId.Text.Trim();
+                mAltaKey = tbGaltenixKey.Text.Trim();
                 mPosUserPassword = tbPosUserPassword.Text.Trim();
                 mRetypedPassword = tbRetypedPassword.Text.Trim();
             }

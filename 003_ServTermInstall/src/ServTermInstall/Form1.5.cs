@@ -9,7 +9,6 @@ using System.Net;
 using System.DirectoryServices;
 using System.Security.Principal;
 
-using AltaAuth;
 using TalroLor;
 using ICSharpCode.SharpZipLib.Zip;
 using log4net;
@@ -18,10 +17,7 @@ using Hula;
 
 using WelbeTix;
 using BralaVel;
-using BralaVel.Diagnostics;
 using IxraNor;
-using AltaGui;
-using AltaTeamViewer;
 
 namespace ServTermInstall
 {
@@ -121,7 +117,7 @@ namespace ServTermInstall
                     return;
                 }
 
-                regAltaPassword = tbAltaPassword.Text.Trim();
+                regAltaPassword = tbGaltenixPassword.Text.Trim();
                 if (regAltaPassword.Length < 1)
                 {
                     MessageBox.Show("Lanritec password cannot be blank");
@@ -248,7 +244,7 @@ namespace ServTermInstall
                     }
                     else
                     {
-                        sqlExe = mysqlExePath = TalroLor.MyIO.GetPostgresExePath();
+                        sqlExe = mysqlExePath = TalroLor.MyIO.GetPostgresExePath('\0');
                         sqlExe = mysqlExePath;
 
                         sMySqlPassConfirmed = "reg";
@@ -288,13 +284,13 @@ namespace ServTermInstall
 
                     logger.Debug("checking server version");
                     string show_vers_cmd = "show server_version";
-                    sqlRet = RunPGSqlCmd(sqlExe, szRootUser, sqlpass, show_vers_cmd);
+                    sqlRet = RunPGSqlCmd(sqlExe, szRootUser, sqlpass, show_vers_cmd, null);
                     gotVersion = -1;
 
                     if (isEmptyString(sqlRet))
                     {
                         sqlpass = defaPostgresRootPass;
-                        sqlRet = RunPGSqlCmd(sqlExe, szRootUser, sqlpass, show_vers_cmd);
+                        sqlRet = RunPGSqlCmd(sqlExe, szRootUser, sqlpass, show_vers_cmd, null);
                         if (isEmptyString(sqlRet))
                         {
                             string baderr = "Cannot communicate with postgres SQL (B):";
@@ -764,13 +760,13 @@ namespace ServTermInstall
                                     StatusMsg("Installing connector");
                                     string pkgParams;
                                     pkgParams = "/i \"" + connSetup + "\"" + quietInstallStr;
-                                    MyProcesses.RunCmd("MSIEXEC.exe", pkgParams);
+                                    MyProcesses.RunCmd("MSIEXEC.exe", pkgParams, false, 0);
                                     MyProcesses.WaitForProcessEnd("Windows Installer");
                                     StatusMsg("");
                                 }
                                 else
                                 {
-                                    MyProcesses.RunCmd(ConcatPathToFilename(aunzipped, "Setup.exe"));
+                                    MyProcesses.RunCmd(ConcatPathToFilename(aunzipped, "Setup.exe"), "", false, 0);
                                 }
 
                                 MyProcesses.WaitForProcessEnd("HulaPOS Connector");
@@ -791,7 +787,7 @@ namespace ServTermInstall
                                 string curDir = Directory.GetCurrentDirectory();
                                 Directory.SetCurrentDirectory(dir);
 
-                                MyProcesses.RunCmd(acExePath, "-fromSetup");
+                                MyProcesses.RunCmd(acExePath, "-fromSetup", false, 0);
                                 Directory.SetCurrentDirectory(curDir);
                             }
                             else
@@ -830,14 +826,14 @@ namespace ServTermInstall
 
                     LogXstep("*** Checking PGSQL Password ***", serverInstallStep);
                     StatusMsg("Checking database access");
-                    newSqlPass = AltaRegKey.GenerateSqlPass();
+                    newSqlPass = GaltenixRegKey.GenerateSqlPass();
                     oldPass = "";
                     for (int i = 0; i < 2; i++)
                     {
                         logger.Debug("Setting Postgres pass" + (i + 1));
                         String sqlcmd = "alter user " + szRootUser + " with password '" + newSqlPass.Replace("'", "''") + "'";
 
-                        string sqlRet = RunPGSqlCmd(mysqlExePath, szRootUser, defPassword, sqlcmd);
+                        string sqlRet = RunPGSqlCmd(mysqlExePath, szRootUser, defPassword, sqlcmd, null);
 
                         WaitLoop(1200);
                         if (testPGSqlRootPass(newSqlPass))
@@ -872,12 +868,12 @@ namespace ServTermInstall
                     {
                         StatusMsg("Checking POS user");
                         LogXstep("*** PosUser Password ***",serverInstallStep);
-                        string posUserNewPass = AltaRegKey.GeneratePosDbPass();
+                        string posUserNewPass = GaltenixRegKey.GeneratePosDbPass();
 
                         bool addPosDbUser = false;
 
                         string isql_str = "select usename from pg_shadow where usename='" + szPOSDBName.Replace("'", "''") + "'";
-                        string results = RunPGSqlCmd(mysqlExePath, szRootUser, oldPass, isql_str);
+                        string results = RunPGSqlCmd(mysqlExePath, szRootUser, oldPass, isql_str, null);
                         if (results.IndexOf(szPOSDBName) > 0)
                         {
                             // posdbuser already defined
@@ -900,7 +896,7 @@ namespace ServTermInstall
                                 String sqlcmd;
                                 sqlcmd = "alter user " + szPOSDBUser + " with password '" + posUserNewPass.Replace("'", "''") + "'";
 
-                                string sqlRet = RunPGSqlCmd(sqlExe, szRootUser, newSqlPass, sqlcmd);
+                                string sqlRet = RunPGSqlCmd(sqlExe, szRootUser, newSqlPass, sqlcmd, null);
 
                                 WaitLoop(800);
 
@@ -991,7 +987,7 @@ namespace ServTermInstall
                             }
                             String zipfile = templateFiles[i].zipfilename;
                             string dirpath = outPath;
-                            string storedDir = templateFiles[i].storedDir;
+                            string storedDir = templateFiles[i].copydirname;
                             LogXstep(" >>unzipping " + zipfile, serverInstallStep);
 
                             Application.DoEvents();
@@ -1192,7 +1188,7 @@ namespace ServTermInstall
                             = HulaDeskSetupFname = HulaPrintSetupFname = HulaCCASetupFname = "setup.exe";
                     }
 
-                    ZipWinSetup hulaServerZip = new ZipWinSetup("hulaServer.zip", "HulaPOS Server", HulaServerSetupFname, "HulaPOSServer", CUtils.ConcatPaths(appRootDir, "HulaPOSServer"));
+                    ZipWinSetup hulaServerZip = new ZipWinSetup("hulaServer.zip", "HulaPOS Server", HulaServerSetupFname, "HulaPOSServer", ConcatPaths(appRootDir, "HulaPOSServer"));
                     ZipWinSetup hulaPosAdminZip = new ZipWinSetup("hulaPosAdmin.zip", "HulaPOS Admin", HulaAdminSetupFname, "HulaPOSAdmin", ConcatPaths(appRootDir, "HulaPOSAdmin"));
                     ZipWinSetup hulaPosReportsZip = new ZipWinSetup("hulaPosReports.zip", "HulaPOS Reports", HulaReportSetupFname, "HulaPOSReports", ConcatPaths(appRootDir, "HulaPOSReports"));
                     ZipWinSetup hulaPosZip = new ZipWinSetup("hulaPos.zip", "HulaPOS PointOfSale", HulaPosSetupFname, "HulaPOSGui", ConcatPaths(appRootDir, "HulaPOSGui"));

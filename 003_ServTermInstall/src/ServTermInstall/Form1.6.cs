@@ -202,7 +202,7 @@ namespace ServTermInstall
 			istep = 120;
 			if (doReinstall && isTestDllMode)
 			{
-			  if (AskYesNo("Test select location?", "")) reselect = true;
+			  if (TalroLor.MyMessages.GetYesNoPrompt("Test select location?", "")) reselect = true;
 			}
 			while (true)
 			{
@@ -263,7 +263,7 @@ namespace ServTermInstall
 						form1.Dispose();
 						if (selection < 0)
 						{
-						  if (AskYesNo("You did not select a location.\nDo you want to create a new one?", ""))
+						  if (TalroLor.MyMessages.GetYesNoPrompt("You did not select a location.\nDo you want to create a new one?", ""))
 						  {
 							ListLogMsg("Wants to create another location");
 							createLocn = true;
@@ -271,7 +271,7 @@ namespace ServTermInstall
 						  }
 						  else
 						  {
-							if (AskYesNo("Cancel setup?", ""))
+							if (TalroLor.MyMessages.GetYesNoPrompt("Cancel setup?", ""))
 							{
 							  setupFailed = true;
 							  break;
@@ -356,7 +356,7 @@ namespace ServTermInstall
 					iniFile.IniWriteValue("ACONN", "LOCA_NAME", "");
 					iniFile.WriteIni(iniFname, true); // do with saveAs
 
-					if (AskYesNo("Do you want to select a different location now?", ""))
+					if (TalroLor.MyMessages.GetYesNoPrompt("Do you want to select a different location now?", ""))
 					{
 					  logger.Debug("Will retry reinstall w/ another location");
 					  reenter = true;
@@ -429,7 +429,7 @@ namespace ServTermInstall
 					iniFile.IniWriteValue("ACONN", "LOCA_NAME", "");
 					iniFile.WriteIni(iniFname, true); // do with saveAs
 
-					if (AskYesNo("Select a different location?", ""))
+					if (TalroLor.MyMessages.GetYesNoPrompt("Select a different location?", ""))
 					{
 					  logger.Debug("Will reselect a location");
 					  continue;       // retry with another location
@@ -544,8 +544,8 @@ namespace ServTermInstall
 			string shortcutDesc = "HulaPOS Connector";			
 			MakeShortCut(forServer, appPath, target, shortcutLink, shortcutDesc, false, doStartup, doProgramFiles);		
 
-			appPath = TalroLor.CUtils.ConcatPaths(appRootDir, "Desktop\\");
-			target = TalroLor.CUtils.ConcatPathToFilename(appPath, "desktop.exe");
+			appPath = ConcatPaths(appRootDir, "Desktop\\");
+			target = ConcatPathToFilename(appPath, "desktop.exe");
 			shortcutLink = "Desktop.lnk";
 			shortcutDesc = "HulaPOS Desktop";
 			MakeShortCut(forServer, appPath, target, shortcutLink, shortcutDesc, !doDesktop, doStartup, doProgramFiles);

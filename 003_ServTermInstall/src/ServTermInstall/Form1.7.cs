@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Security.Principal;
 using Microsoft.Win32;
-using HulaCommon;
 
 
 
@@ -59,6 +58,64 @@ namespace ServTermInstall
                 logger.Error("Cannot save path to installer" + ex.Message);
             }
         }
+
+        /// <summary>
+        /// Points the POS at the server: the server's address goes into WPOS.ini ([SERVER]
+        /// IPADDRESS). On the server that is the address of this machine, on a terminal the T1
+        /// name.
+        /// </summary>
+        private bool UpdateWposIni()
+        {
+            string server = IsServerInstallMode() ? tbIPAddress.Text.Trim() : GetT1Name();
+            if (server.Length < 1) server = TalroLor.ComputerInfo.GetHostName();
+            TalroLor.WposIni wposIni = TalroLor.WposIni.GetInstance();
+            PutIniValue(wposIni, "SERVER", "IPADDRESS", server);
+            return wposIni.save() == 0;
+        }
+
+        /// <summary>
+        /// Maps this terminal number to this computer's name in termmap.ini ([TERMMAP] T&lt;n&gt;=name).
+        /// A pending rename counts as the name.
+        /// </summary>
+        private bool UpdateTermMapIni()
+        {
+            string name = isEmptyString(newComputerNameChangeTo) ? TalroLor.ComputerInfo.GetHostName() : newComputerNameChangeTo;
+            TalroLor.GenericIni termMap = LoadIni(Path.Combine(appRootDir, "termmap.ini"));
+            PutIniValue(termMap, "TERMMAP", "T" + GetTermNo(), name);
+            return termMap.save() == 0;
+        }
+
+        /// <summary>
+        /// Tells the hardware monitor which station this is ("SERVER" or "T&lt;n&gt;").
+        /// </summary>
+        private bool UpdateHardwareMonitorSetupIni(string termId)
+        {
+            TalroLor.GenericIni hwIni = LoadIni(Path.Combine(appRootDir, "hardwaremonitorsetup.ini"));
+            PutIniValue(hwIni, "SETUP", "TERMINAL", termId);
+            return hwIni.save() == 0;
+        }
+
+        private static TalroLor.GenericIni LoadIni(string fname)
+        {
+            TalroLor.GenericIni ini = new TalroLor.GenericIni(fname);
+            if (File.Exists(fname)) ini.load();
+            return ini;
+        }
+
+        /// <summary>
+        /// SetSectionKeyValue neither adds a section nor a key to the last section, so those are
+        /// appended here.
+        /// </summary>
+        private static void PutIniValue(TalroLor.GenericIni ini, string section, string key, string val)
+        {
+            if (ini.SetSectionKeyValue(section, null, key, val)) return;
+            string header = "[" + section + "]";
+            bool found = false;
+            foreach (string l in ini.list)
+                if (l.Trim().Equals(header, StringComparison.OrdinalIgnoreCase)) found = true;
+            if (!found) ini.list.Add(header);
+            ini.list.Add(key + "=" + val);
+        }
         private void Form1_Load(object sender, EventArgs e)
         {
             // Runs the resize layout once before any control values are set.
@@ -90,17 +147,17 @@ namespace ServTermInstall
             }
 
 
-            regGaltenixId = IxraNor.RegAccess.Get("AltId");
+            regAltaId = IxraNor.RegAccess.Get("AltId");
             regApiKey = IxraNor.RegAccess.Get("ApiKey");
             regLocnId = IxraNor.RegAccess.Get("LocnId");
 
             regOldSqlRootPass = IxraNor.RegAccess.Get("SR_ZERO");
 
             // Try to find the sql exe path
-            mysqlExePath = TalroLor.MyIO.GetPostgresExePath();
-            if (regGaltenixId.Length > 0)
+            mysqlExePath = TalroLor.MyIO.GetPostgresExePath('\0');
+            if (regAltaId.Length > 0)
             {
-                tbGaltenixId2.Text = tbGaltenixId.Text = regGaltenixId;
+                tbGaltenixId2.Text = tbGaltenixId.Text = regAltaId;
                 tbGaltenixId2.Enabled = tbGaltenixId.Enabled = false;
                 lbNoGaltenixId2.Visible = lbNoGaltenixId.Visible = false;
             }
@@ -109,9 +166,9 @@ namespace ServTermInstall
                 tbGaltenixKey2.Text = tbGaltenixKey.Text = regApiKey;
                 tbGaltenixKey2.Enabled = tbGaltenixKey.Enabled = false;
             }
-            if (regGaltenixPassword.Length > 0)
+            if (regAltaPassword.Length > 0)
             {
-                tbGaltenixPassword.Text = regGaltenixPassword;
+                tbGaltenixPassword.Text = regAltaPassword;
                 tbGaltenixPassword.Enabled = false;
             }
             if (regLocnId.Length > 0)
@@ -371,7 +428,7 @@ namespace ServTermInstall
 
                     lbNoChangeInstallPath.Visible = cbManualPkgInst.Checked;
                 }
-                if (mGaltenixId.Length > 0) lbNoGaltenixId.Enabled = false;
+                if (mAltaId.Length > 0) lbNoGaltenixId.Enabled = false;
 
                 // This overrides the visibility set in the terminal branch above, so the stored
                 // installer setting decides both the check box and the label.
@@ -864,7 +921,7 @@ namespace ServTermInstall
         private bool testPGSqlRootPass(string pass)
         {
             bool result = false;
-            if (mysqlExePath == null) mysqlExePath = TalroLor.MyIO.GetPostgresExePath();
+            if (mysqlExePath == null) mysqlExePath = TalroLor.MyIO.GetPostgresExePath('\0');
             // A path of five characters or fewer counts as not found and is stored as empty, so
             // the next call searches again only if it is null.
             if (mysqlExePath != null && (mysqlExePath.Length > 5))

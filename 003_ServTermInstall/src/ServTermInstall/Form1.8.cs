@@ -278,7 +278,7 @@ namespace ServTermInstall
                 string posusername = szPOSDBUser;
                 // The POS user's password comes from GeneratePosDbPass, not from the form. The
                 // same value is used for create, alter and every login check below.
-                string posuserpass = AltaRegKey.GeneratePosDbPass();
+                string posuserpass = GaltenixRegKey.GeneratePosDbPass();
 
                 ListLogMsg("*** checking for pos database ***");
                 string sres = szShowDatabases;
@@ -701,8 +701,8 @@ namespace ServTermInstall
                 cbAdvanced2.Checked = true;
                 SelectTabPage(1);
                 tbT1Name.Text = tbT1Name2.Text;
-                tbAltaId.Text = tbAltaId2.Text;
-                tbAltaKey.Text = tbAltaKey2.Text;
+                tbGaltenixId.Text = tbGaltenixId2.Text;
+                tbGaltenixKey.Text = tbGaltenixKey2.Text;
                 tbLocn.Text = tbLocn2.Text;
                 int cnt = cmbRestType2.Items.Count;
                 cmbRestType.SelectedIndex = cmbRestType2.SelectedIndex;
@@ -739,8 +739,8 @@ namespace ServTermInstall
                 cbAdvanced.Checked = false;
                 SelectTabPage(0);
                 tbT1Name2.Text = tbT1Name.Text;
-                tbAltaId2.Text = tbAltaId.Text;
-                tbAltaKey2.Text = tbAltaKey.Text;
+                tbGaltenixId2.Text = tbGaltenixId.Text;
+                tbGaltenixKey2.Text = tbGaltenixKey.Text;
                 tbLocn2.Text = tbLocn.Text;
                 int cnt = cmbRestType.Items.Count;
                 cmbRestType2.SelectedIndex = cmbRestType.SelectedIndex;
@@ -863,7 +863,7 @@ namespace ServTermInstall
 
         private void label22_Click(object sender, EventArgs e)
         {
-            DoOpenAltaSignUpPage();
+            DoOpenGaltenixSignUpPage();
         }
 
         /// <summary>

@@ -261,7 +261,7 @@ namespace ServTermInstall
                 }
 
                 where = 100;
-                this.iniFile.IniWriteValue("ACONN", "ALTAID", this.tbAltaId.Text.Trim());
+                this.iniFile.IniWriteValue("ACONN", "ALTAID", this.tbGaltenixId.Text.Trim());
                 this.iniFile.IniWriteValue("ACONN", "TERM", termID.ToString());
                 this.iniFile.IniWriteValue("ACONN", "SERNO", this.tbSerNo.Text.Trim());
                 this.iniFile.IniWriteBool("SETUP", "CREATESHORTCUTS", this.cbCreateStartupShortcuts.Checked);
@@ -316,7 +316,7 @@ namespace ServTermInstall
                     }
                     string localClientZipPath = outPath + "client32.zip";
                     FileInfo checkClientInfo = new FileInfo(
-                        CUtils.ConcatPathToFilename(appRootDir, "connector\\client32.exe"));
+                        ConcatPathToFilename(appRootDir, "connector\\client32.exe"));
                     if (!setupFailed && !checkClientInfo.Exists)
                     {
                         copyClientExe = true;       // we need to install it
@@ -698,7 +698,7 @@ namespace ServTermInstall
                 {
                     ListLogMsg("*** Downloading Version table");
                     string tabFileName = "version.txt";
-                    VersionTable.VersionTable local = new VersionTable.VersionTable();
+                    IxraNor.VersionTable.VersionTable local = new IxraNor.VersionTable.VersionTable();
                     local.load(outPath + tabFileName);
                     local.GetTimeStamps();
                     local.save(null);
@@ -728,7 +728,7 @@ namespace ServTermInstall
 
                 where = 1240;
                 string installUser = UserInfo.GetLogonName();
-                bool r = RegAccess.Put("InstallUser", installUser);
+                int r = RegAccess.Put("InstallUser", installUser);
 
                 where = 1250;
 
@@ -743,7 +743,7 @@ namespace ServTermInstall
                     LogXstep("Writing temp terminal data", where);
 
                     string tempFilename = Path.Combine(appRootDir, @"install\Terminal.dat");
-                    BralaVel.AltaRegKey.WriteRegKeysToFile(tempFilename, false);
+                    BralaVel.GaltenixRegKey.WriteRegKeysToFile(tempFilename, false);
                 }
 
                 where = 1300;

@@ -497,7 +497,7 @@ namespace ServTermInstall
                     logger.Debug(" -- postgres exe already exists");
                     logger.Debug(" -- checking against hula postgres password");
 
-                    string check = BralaVel.AltaRegKey.GenerateSqlPass();
+                    string check = BralaVel.GaltenixRegKey.GenerateSqlPass();
 
                     if (!testPGSqlRootPass(check))
                     {
