@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using BralaVel;
+using ICSharpCode.SharpZipLib.Zip;
+using IxraNor;
+using IxraNor.VersionTable;
+using ServTermInstall;
+using TalroLor;
+using Xunit;
+
+// The installer's stores and files, through the code that the install jobs call. Each test runs in
+// its own working folder, where the application root "C:\HulaPOS" is a relative folder name.
+// The licence records go to Mono's registry of the current user (~/.mono/registry).
+public class InstallerTests : IDisposable
+{
+	private readonly string dir = Path.Combine(Path.GetTempPath(), "ins" + Guid.NewGuid().ToString("N"));
+	private readonly string oldDir = Directory.GetCurrentDirectory();
+
+	public InstallerTests()
+	{
+		Directory.CreateDirectory(dir);
+		Directory.SetCurrentDirectory(dir);
+		Directory.CreateDirectory(Hula.Paths.AppRootDir);
+	}
+
+	public void Dispose()
+	{
+		Directory.SetCurrentDirectory(oldDir);
+		Directory.Delete(dir, true);
+	}
+
+	private string P(string name)
+	{
+		return Path.Combine(dir, name);
+	}
+
+	[Fact]
+	public void LicenceRecordIsSplicedBackStoredEncryptedAndItsServiceTagMakesTheDbPasswords()
+	{
+		const string rec = "id9,man=1,res=200,chk=1700000000,tag=HULA1234567890,hid=AB-CD";
+		SoftwareTag st = new SoftwareTag(rec);
+		Assert.Equal(new object[] { "id9", 1, 200, 1700000000, "HULA1234567890", "AB-CD" },
+			new object[] { st.software, st.isManual, st.lastResult, st.unixLastCheckTime, st.ServiceTag, st.hIdStr });
+		Assert.Equal(rec, st.SpliceIniData());
+
+		RegKey store = new RegKey("45jb");
+		string saved = store.Read("1#:HU_SERV");
+		try
+		{
+			RegAccess.PutTermData("1", "id9", st.SpliceIniData());
+			Assert.DoesNotContain("HULA", store.Read("1#:HU_SERV"));
+			Assert.Equal(rec, RegAccess.GetTermData("1", "id9"));
+			Assert.Equal("LqS4567890Ym", GaltenixRegKey.GenerateSqlPass());
+			Assert.Equal("VeeD4567890s0p", GaltenixRegKey.GeneratePosDbPass());
+		}
+		finally
+		{
+			if (saved == null) GaltenixRegKey.DelKey("1#:HU_SERV");
+			else store.Write("1#:HU_SERV", saved);
+		}
+	}
+
+	[Fact]
+	public void RegistryKeyReadsBackOnlyWhatWriteKeyStored()
+	{
+		string name = "T" + Guid.NewGuid().ToString("N").ToUpper();
+		try
+		{
+			string val;
+			Assert.Equal(1, GaltenixRegKey.ReadKey(name, out val));
+			GaltenixRegKey.WriteKey(name, "a,b=c");
+			Assert.Equal(0, GaltenixRegKey.ReadKey(name, out val));
+			Assert.Equal("a,b=c", val);
+			GaltenixRegKey.WriteKeyRaw(name, "a,b=c");
+			Assert.Equal(-1, GaltenixRegKey.ReadKey(name, out val));
+			Assert.Equal("", val);
+		}
+		finally
+		{
+			GaltenixRegKey.DelKey(name);
+		}
+	}
+
+	[Fact]
+	public void InstallDataIsWrittenEncryptedAndReadBackOnlyWithItsOwnKey()
+	{
+		xHexdIni ini = new xHexdIni();
+		ini.IniWriteValue("ACONN", "ALTAID", "alta 7");
+		ini.IniWriteBool("SETUP", "RESULT", true);
+		Assert.True(ini.WriteIni(P("install.dat"), true));
+		Assert.Matches("^[0-9A-F]+$", File.ReadAllText(P("install.dat")));
+
+		xHexdIni back = new xHexdIni();
+		Assert.True(back.ReadIni(P("install.dat"), true));
+		Assert.Equal("alta 7", back.IniReadValue("aconn", "altaid"));
+		Assert.True(back.IniReadBool("SETUP", "RESULT"));
+
+		Assert.True(back.ReadIni(P("install.dat"), true, 1));
+		Assert.False(back.isLoaded());
+	}
+
+	[Fact]
+	public void VersionTableGetsTheInstalledTimeStampsAndIsSavedAndLoadedAgain()
+	{
+		File.WriteAllText(P("version.txt"), "HulaPOS.exe, 5.1.2.3\nno version here\nMissing.exe,1.0,20200101_000000\n");
+		string exe = Hula.Paths.AppSubdir("HulaPOS.exe");
+		File.WriteAllText(exe, "");
+		File.SetLastWriteTime(exe, new DateTime(2024, 1, 2, 3, 4, 5));
+
+		VersionTable vt = new VersionTable();
+		Assert.True(vt.load(P("version.txt")));
+		vt.GetTimeStamps();
+		Assert.True(vt.save(null));
+		string saved = File.ReadAllText(Hula.Paths.AppSubdir("version.txt"));
+		Assert.Equal("HulaPOS.exe,05.001.0002.0003,20240102_030405\nMissing.exe,01.000.0000.0000,\n",
+			saved.Replace("\r", ""));
+
+		VersionTable again = new VersionTable();
+		Assert.True(again.load(Hula.Paths.AppSubdir("version.txt")));
+		Assert.True(again.save(P("copy.txt")));
+		Assert.Equal(saved, File.ReadAllText(P("copy.txt")));
+
+		Assert.False(new VersionTable().load(P("none.txt")));
+	}
+
+	[Fact]
+	public void SetupFilesAreDeletedByPatternAndAMissingFolderIsLeftAlone()
+	{
+		foreach (string f in new[] { "a.sql", "b.sql", "log4net.dll", "mysql1.png", "SqlSetup.exe", "keep.txt", "mysql.txt" })
+			File.WriteAllText(P(f), "");
+		Directory.CreateDirectory(P("Schema"));
+		File.WriteAllText(P("Schema/c.sql"), "");
+
+		new DeleteSetupFiles(dir, "*.sql", "log4net.dll", "mysql*.png", "SqlSetup.exe").Delete();
+		Assert.Equal(new[] { "keep.txt", "mysql.txt" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(s => s));
+		Assert.True(File.Exists(P("Schema/c.sql")));
+
+		new DeleteSetupFiles(P("missing"), "*.sql").Delete();
+	}
+
+	[Fact]
+	public void PasswordedPackageIsUnzippedAndAWrongPasswordFails()
+	{
+		Directory.CreateDirectory(P("pkg/CCAServer"));
+		File.WriteAllText(P("pkg/CCAServer/setup.exe"), "exe");
+		new FastZip { Password = "pw" }.CreateZip(P("hulaCca32.zip"), P("pkg"), true, "");
+
+		Assert.True(DoExtract(P("hulaCca32.zip"), P("unzipped"), "pw"));
+		Assert.Equal("exe", File.ReadAllText(P("unzipped/CCAServer/setup.exe")));
+		Assert.False(DoExtract(P("hulaCca32.zip"), P("wrong"), "nope"));
+	}
+
+	// Form1.DoExtract without status messages, as the uninstall calls it. Called by reflection
+	// because the test project has no reference to System.Windows.Forms, which Form1 derives from.
+	private static bool DoExtract(string zip, string toDir, string password)
+	{
+		return (bool) typeof(Form1).GetMethod("DoExtract", new[] { typeof(string), typeof(string), typeof(string), typeof(string), typeof(bool) })
+			.Invoke(null, new object[] { zip, toDir, "", password, true });
+	}
+
+	// ServerSetup is a singleton: this is the only test that creates it. It finds Setup.ini under
+	// Install of the application root, as Path.Combine builds that name.
+	[Fact]
+	public void ServerSetupReadsSetupIniThroughTheWelbeTixParser()
+	{
+		File.WriteAllText(Path.Combine(Hula.Paths.AppRootDir, "Install\\Setup.ini"),
+			"# test options\n{ URI = \"http://repo.example/base\"; OUTDIR = \"/tmp/out\"; ROOTDIR = \"/tmp/root\";\n"
+			+ "  AUTO_NO_ON_EXIST = yes; POS_USER_NAME = posclerk; USE_MSIEXEC = no; DEBUG_START_PAGE = 3;\n"
+			+ "  SHOW_PIX = 0; MSG_LEV = high; }\n");
+
+		ServerSetup s = ServerSetup.getInstance();
+		Assert.Equal("http://repo.example/base", s.RepoUri);
+		Assert.Equal("http://repo.example/base/repos/hula/5.0/install/exes/", s.RepoRootExe);
+		Assert.Equal("http://repo.example/base/repos/hula/5.0/install/schema/", s.RepoRootSchema);
+		Assert.Equal("http://repo.example/base/repos/hula/installers/pgsql/", s.RepoRootPostGres);
+		Assert.Equal("http://repo.example/base/repos/hula/installers/tvhost/", s.RepoRootTVHost);
+		Assert.Equal("/tmp/root/", s.OutPath);
+		Assert.True(s.AutoNoOnExist);
+		Assert.Equal("posclerk", s.PosUserName);
+		Assert.False(s.UseMsiExec);
+		Assert.Equal(3, s.DebugStartPage);
+		Assert.False(s.showPix);
+		Assert.Equal(4, s.MsgLev);
+		Assert.False(s.QuickTest);
+		Assert.False(s.usingTestSetupFile);
+	}
+}
