@@ -227,7 +227,7 @@ namespace ServTermInstall
             WebRequest myRequest = WebRequest.Create(url);
             try
             {
-                WebResponse myResponse = myRequest.GetResponse();
+                myRequest.GetResponse().Close();
 
             }
             catch

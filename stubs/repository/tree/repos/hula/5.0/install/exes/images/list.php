@@ -1,0 +1,3 @@
+slide1.png
+slide2.png
+slide3.png

@@ -1,0 +1,2 @@
+Quick_Service
+Table-Service
