@@ -17,8 +17,10 @@ dotnet build ServTerm.slnx -nologo -v q
 
 pids=()
 pg_started=
+pgsql_link=
 cleanup() {
   for pid in "${pids[@]}"; do kill "$pid" 2>/dev/null || true; done
+  if [ -n "$pgsql_link" ]; then rm -f /pgsql; fi
   if [ -n "$pg_started" ]; then stubs/postgres.sh stop "$run/pgdata" || true; fi
 }
 trap cleanup EXIT
@@ -47,6 +49,12 @@ export MONO_REGISTRY_PATH="$run/registry"
 (cd "$run" && "$repo/stubs/commands/REG" add 'HKLM\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall' /f >/dev/null)
 
 stubs/postgres.sh start "$run/pgdata" "$pg_port"
+# The code looks for psql at /pgsql/bin/psql.exe (MyIO.GetPostgresExePath: \pgsql on the current
+# drive): while the installer runs, /pgsql links to the run folder's pgsql, whose psql.exe is psql.
+mkdir -p "$run/pgsql/bin"
+printf '#!/bin/sh\nexec psql "$@"\n' > "$run/pgsql/bin/psql.exe"
+chmod +x "$run/pgsql/bin/psql.exe"
+if [ ! -e /pgsql ]; then ln -s "$run/pgsql" /pgsql; pgsql_link=1; fi
 pg_started=1
 python3 stubs/repository/server.py "$repo_port" 2>>"$run/repository.log" &
 pids+=($!)
