@@ -5,12 +5,15 @@
 # index page of the Apache kind ('<img alt="[DIR]"> <a href="name/">name/</a>', one a line), which is
 # what the installer's WebStuff.webDirs and Form1.GetWebDir read. The tree keeps no binaries: a
 # folder whose name ends in .zip is sent as a zip of what it holds, and an empty .png file as a blank
-# image. The packages of the other programs cannot be had: their files in the tree are empty.
+# image. The packages of the other programs cannot be had: their files in the tree are empty, but for
+# a package .msi that names the files it installs for the MSIEXEC.exe stand-in (stubs/commands).
+# REPO_DELAY=<seconds> in the environment holds back each file that long (a slow download).
 import http.server
 import io
 import os
 import struct
 import sys
+import time
 import zipfile
 import zlib
 from html import escape
@@ -42,6 +45,8 @@ class Repository(http.server.SimpleHTTPRequestHandler):
 
     def send_head(self):
         path = self.translate_path(self.path)
+        if os.path.isfile(path) or path.endswith(".zip"):
+            time.sleep(float(os.environ.get("REPO_DELAY", "0")))
         if path.endswith(".zip") and os.path.isdir(path):
             return self.send_body(zip_of(path), "application/zip")
         if path.endswith(".png") and os.path.isfile(path) and os.path.getsize(path) == 0:

@@ -521,7 +521,7 @@ namespace ServTermInstall
                 inSetup = false;
                 MessageBox.Show("The URI is invalid:" + uri);
             }
-            else if (DownloadImages())
+            else if (DownloadImages() && !bExited)
             {
                 logger.Debug(">>NPIC:" +
                     ServerSetup.getInstance().picCnt + " " +

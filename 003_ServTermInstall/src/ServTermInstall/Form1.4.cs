@@ -39,7 +39,7 @@ namespace ServTermInstall
                 return;
             }
 
-            if (DownloadImages())
+            if (DownloadImages() && !bExited)
             {
                 if (ServerSetup.getInstance().picCnt > 0 && ServerSetup.getInstance().showPix == true && !String.IsNullOrEmpty(imageDestDir))
                 {

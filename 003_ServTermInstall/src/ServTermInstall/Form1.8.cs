@@ -936,7 +936,7 @@ namespace ServTermInstall
                 inSetup = false;
                 MessageBox.Show("The URI is invalid:" + buri);
             }
-            else if (DownloadImages())
+            else if (DownloadImages() && !bExited)
             {
                 logger.Debug(">>NPIC:" + ServerSetup.getInstance().picCnt +
                     " " + Form1.imageDestDir + ":" + tabControl1.SelectedIndex);

@@ -184,7 +184,7 @@ namespace ServTermInstall
                 {
                     if (pw.Length > 0)
                     {
-                        if (tbHulaPosPass4.Visible)
+                        if (tbHulaPosPass4.Enabled)
                         {
                             string pw2 = GetRetypedUserPassword();
                             if (!pw2.Equals(pw))

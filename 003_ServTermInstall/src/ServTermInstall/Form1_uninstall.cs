@@ -278,17 +278,17 @@ namespace ServTermInstall
                 }
                 else
                 {
-                    s1 = "advfirewall firewall delete rule HulaConnector";
+                    s1 = "advfirewall firewall delete rule name=HulaConnector";
                     QuickRun(s, s1);
-                    s1 = "advfirewall firewall delete rule HulaServer";
+                    s1 = "advfirewall firewall delete rule name=HulaServer";
                     QuickRun(s, s1);
-                    s1 = "advfirewall firewall delete rule HulaPrint";
+                    s1 = "advfirewall firewall delete rule name=HulaPrint";
                     QuickRun(s, s1);
-                    s1 = "advfirewall firewall delete rule HulaCCA";
+                    s1 = "advfirewall firewall delete rule name=HulaCCA";
                     QuickRun(s, s1);
-                    s1 = "advfirewall firewall delete rule HulaDesk";
+                    s1 = "advfirewall firewall delete rule name=HulaDesk";
                     QuickRun(s, s1);
-                    s1 = "advfirewall firewall delete rule HulaGift";
+                    s1 = "advfirewall firewall delete rule name=HulaGift";
                     QuickRun(s, s1);
                 }
                 s = "net";

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+
+// The Windows-command stand-ins (stubs/commands), put first on this process's PATH the way start.sh
+// puts them on the installer's, while a test runs in a working folder of its own.
+public sealed class StandIns : IDisposable
+{
+	public readonly string Dir = Path.Combine(Path.GetTempPath(), "cmd" + Guid.NewGuid().ToString("N"));
+	private readonly string oldDir = Directory.GetCurrentDirectory();
+	private readonly string oldPath = Environment.GetEnvironmentVariable("PATH");
+
+	public StandIns()
+	{
+		string commands = null;
+		for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null && commands == null; d = d.Parent)
+			if (Directory.Exists(Path.Combine(d.FullName, "stubs", "commands")))
+				commands = Path.Combine(d.FullName, "stubs", "commands");
+		Environment.SetEnvironmentVariable("PATH", commands + ":" + oldPath);
+		Directory.CreateDirectory(Dir);
+		Directory.SetCurrentDirectory(Dir);
+		TalroLor.MyMessages.ErrMsgOutType = TalroLor.MyMessages.EM_LOG;
+	}
+
+	public string Log { get { return File.ReadAllText(Path.Combine(Dir, "commands.log")); } }
+
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("PATH", oldPath);
+		Directory.SetCurrentDirectory(oldDir);
+		Directory.Delete(Dir, true);
+	}
+}
