@@ -61,7 +61,7 @@ for name in os.listdir(exes):
 cp stubs/repository/tree/repos/hula/5.0/install/exes/version.txt "$t1app/install\\5_0_0_0/"
 for f in screen icons; do cp -r stubs/repository/tree/repos/hula/5.0/install/schema/Quick_Service/$f.zip/$f "$t1data/"; done
 (cd "$run" && T1APP="$t1app" MONO_PATH="$run" csharp -r:ServTermInstall.exe -e 'var i = new TalroLor.xHexdIni();
-  i.IniWriteValue("ACONN", "ALTAID", "1001"); i.IniWriteValue("ACONN", "APK", "T1-API-KEY");
+  i.IniWriteValue("ACONN", "ALTAID", "1001"); i.IniWriteValue("ACONN", "APK", "T1APIKEY0001");
   i.IniWriteValue("ACONN", "LOCN", "1"); i.IniWriteValue("ACONN", "LOCA_NAME", "Store 1");
   if (!i.WriteIni(Environment.GetEnvironmentVariable("T1APP") + "/install/install.dat", true)) Environment.Exit(1);' >/dev/null)
 ln "$t1app/install/install.dat" "$run/\\\\T1\\hulapos\$\\install\\install.dat"

@@ -49,7 +49,7 @@ for f in Connector.lnk Desktop.lnk Server.lnk; do printf '[InternetShortcut]\nUR
 # registry values, written by the program's own RegAccess; the user is the one the program sees
 HOME="$run/home" MONO_PATH="$run" csharp -r:ServTermInstall.exe -e '
   IxraNor.RegAccess.Put("InstallUser", TalroLor.UserInfo.GetLogonName());
-  IxraNor.RegAccess.Put("AltId", "1001"); IxraNor.RegAccess.Put("ApiKey", "T1-API-KEY");
+  IxraNor.RegAccess.Put("AltId", "1001"); IxraNor.RegAccess.Put("ApiKey", "T1APIKEY0001");
   IxraNor.RegAccess.Put("LocnId", "1"); IxraNor.RegAccess.Put("LocNam", "Store 1");
   IxraNor.RegAccess.PutTermData("1", "id9", "id9,man=0,res=1,chk=0,tag=HULA100000009,hid=");
   IxraNor.RegAccess.PutTermData("1", "id1", "id1,man=0,res=1,chk=0,tag=HULA100000001,hid=");' >/dev/null
