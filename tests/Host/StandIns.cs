@@ -1,8 +1,9 @@
 using System;
 using System.IO;
 
-// The Windows-command stand-ins (stubs/commands), put first on this process's PATH the way start.sh
-// puts them on the installer's, while a test runs in a working folder of its own.
+// A working folder of a test's own, where the stand-ins keep their state, with the Windows-command
+// stand-ins (stubs/commands) first on this process's PATH the way start.sh puts them on the
+// installer's, and the installer's error messages sent to its log instead of message boxes.
 public sealed class StandIns : IDisposable
 {
 	public readonly string Dir = Path.Combine(Path.GetTempPath(), "cmd" + Guid.NewGuid().ToString("N"));

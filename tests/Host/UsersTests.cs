@@ -7,20 +7,11 @@ using Xunit;
 // (stubs/System.DirectoryServices), which keeps its accounts in the working folder.
 public class UsersTests : IDisposable
 {
-	private readonly string dir = Path.Combine(Path.GetTempPath(), "usr" + Guid.NewGuid().ToString("N"));
-	private readonly string oldDir = Directory.GetCurrentDirectory();
-
-	public UsersTests()
-	{
-		Directory.CreateDirectory(dir);
-		Directory.SetCurrentDirectory(dir);
-		MyMessages.ErrMsgOutType = MyMessages.EM_LOG;
-	}
+	private readonly StandIns s = new StandIns();
 
 	public void Dispose()
 	{
-		Directory.SetCurrentDirectory(oldDir);
-		Directory.Delete(dir, true);
+		s.Dispose();
 	}
 
 	[Fact]
@@ -29,7 +20,7 @@ public class UsersTests : IDisposable
 		Assert.False(UserInfo.userExists("hulapos"));
 		Assert.True(UserInfo.CreateUserAccount("HULAPOS", "secret", true));
 		Assert.True(UserInfo.userExists("hulapos"));
-		Assert.Contains("HULAPOS\tPassword=secret", File.ReadAllText(Path.Combine(dir, "winnt-accounts.txt")));
+		Assert.Contains("HULAPOS\tPassword=secret", File.ReadAllText(Path.Combine(s.Dir, "winnt-accounts.txt")));
 		UserInfo.RemoveUser("HULAPOS");
 		Assert.False(UserInfo.userExists("HULAPOS"));
 	}

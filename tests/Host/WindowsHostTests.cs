@@ -11,8 +11,8 @@ using Xunit;
 // which the stand-in keeps in wmi-state.txt of the working folder.
 public class WindowsHostTests : IDisposable
 {
-	private readonly string dir = Path.Combine(Path.GetTempPath(), "win" + Guid.NewGuid().ToString("N"));
-	private readonly string oldDir = Directory.GetCurrentDirectory();
+	private readonly StandIns s;
+	private readonly string dir;
 
 	public WindowsHostTests()
 	{
@@ -20,15 +20,13 @@ public class WindowsHostTests : IDisposable
 		string shadow = Path.Combine(Path.GetDirectoryName(typeof(NetworkInfo).Assembly.Location), "libwinhost.so");
 		if (!File.Exists(shadow))
 			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libwinhost.so"), shadow);
-		Directory.CreateDirectory(dir);
-		Directory.SetCurrentDirectory(dir);
-		MyMessages.ErrMsgOutType = MyMessages.EM_LOG;
+		s = new StandIns();
+		dir = s.Dir;
 	}
 
 	public void Dispose()
 	{
-		Directory.SetCurrentDirectory(oldDir);
-		Directory.Delete(dir, true);
+		s.Dispose();
 	}
 
 	[Fact]

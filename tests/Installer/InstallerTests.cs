@@ -14,20 +14,18 @@ using Xunit;
 // The licence records go to Mono's registry of the current user (~/.mono/registry).
 public class InstallerTests : IDisposable
 {
-	private readonly string dir = Path.Combine(Path.GetTempPath(), "ins" + Guid.NewGuid().ToString("N"));
-	private readonly string oldDir = Directory.GetCurrentDirectory();
+	private readonly StandIns s = new StandIns();
+	private readonly string dir;
 
 	public InstallerTests()
 	{
-		Directory.CreateDirectory(dir);
-		Directory.SetCurrentDirectory(dir);
+		dir = s.Dir;
 		Directory.CreateDirectory(Hula.Paths.AppRootDir);
 	}
 
 	public void Dispose()
 	{
-		Directory.SetCurrentDirectory(oldDir);
-		Directory.Delete(dir, true);
+		s.Dispose();
 	}
 
 	private string P(string name)
