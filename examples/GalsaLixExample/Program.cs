@@ -17,7 +17,7 @@ class Program
 	static void Main()
 	{
 		string id = "demo1001", soft = "id9", sid = "HULA0000000000001";
-		b.SetHID("HID1234");  // GetHID would ask WMI, which Mono lacks
+		b.GetHID();  // the hardware id from WMI, as Altadll asks it
 		string apiKey = b.getAPIkey(id, "secret");
 		Show("getAPIkey", apiKey);
 		b.SetGaltenixID(id);
@@ -30,6 +30,5 @@ class Program
 		Show("addLocation", b.addLocation(id, "demokey", "Main Street"));
 		Show("UnInstall", b.UnInstall(id, soft, "demokey", sid));
 		Show("ReInstall", b.ReInstall(id, soft, "demokey", sid));
-		Console.WriteLine("RESPID: NULLAPIRESP=" + (int)Billing.RESPID.NULLAPIRESP + " OK=" + (int)Billing.RESPID.OK + " INSTALLED=" + (int)Billing.RESPID.INSTALLED);
 	}
 }

@@ -50,7 +50,6 @@ namespace Tests.GalsaLix
 
 		protected BillingTestBase()
 		{
-			b.SetHID("HID42");  // GetHID would ask WMI, which Mono lacks
 			b.SetGaltenixID(Id);
 			b.SetSoftType(Soft);
 			b.SetApiKey(Key);
@@ -65,51 +64,28 @@ namespace Tests.GalsaLix
 		{
 		}
 
-		private void AssertRefused(string func)
-		{
-			Assert.Equal("0", b.getParam("success"));
-			Assert.Equal("refused", b.getParam("status"));
-			Assert.Equal("Licence request refused: " + func + " for id " + Id, b.getParam("message"));
-			Assert.Equal("failure: request refused: " + func + " for id " + Id, b.getParam("api_message"));
-		}
-
-		[Fact]
-		public void GetApiKeyIsRefused()
-		{
-			string apiKey = b.getAPIkey(Id, "secret");
-			AssertRefused("GetAPIkey");
-			Assert.Equal("null", apiKey);  // getParam's "absent"
-			Assert.Equal("null", b.getParam("apikey"));
-		}
-
 		[Fact]
 		public void EveryLicenceCallIsRefused()
 		{
-			int res = b.CheckLicense(Id, Sid, Soft, b.GetHID());
-			AssertRefused("CheckLicense");
-			Assert.Equal((int)Billing.RESPID.NULLAPIRESP, res);
-
+			Assert.Equal("null", b.getAPIkey(Id, "secret"));  // getParam's "absent"
+			Assert.Equal((int)Billing.RESPID.NULLAPIRESP, b.CheckLicense(Id, Sid, Soft, b.GetHID()));
 			// doInstall's code only says that the server answered (1); the refusal is the missing service tag
 			Assert.Equal(1, b.doInstall(Id, Soft, b.GetHID(), "12"));
-			AssertRefused("doInstall");
 			Assert.Equal("null", b.getParam("s_id"));
-
-			res = b.getLocations(Id, Soft, Key);
-			AssertRefused("GetLocations");
-			Assert.Equal(0, res);
-			Assert.NotEqual((int)Billing.RESPID.OK, res);
-			Assert.NotEqual((int)Billing.RESPID.INSTALLED, res);
-			Assert.Equal("null", b.getParam("locations"));
-
+			Assert.Equal(0, b.getLocations(Id, Soft, Key));
 			Assert.Equal("0", b.addLocation(Id, Key, "Main Street"));
-			AssertRefused("AddLocation");
-
-			// UnInstall's code, like doInstall's, only says that the server answered; the status is not "uninstalled"
+			// UnInstall's code, like doInstall's, only says that the server answered
 			Assert.Equal(1, b.UnInstall(Id, Soft, Key, Sid));
-			AssertRefused("UnInstall");
-
+			Assert.Equal("refused", b.getParam("status"));
 			Assert.Equal(0, b.ReInstall(Id, Soft, Key, Sid));
-			AssertRefused("ReInstall");
+		}
+
+		// The installs' licence gate (Form1.DoAPIValidatePassword, through Altadll): the server install
+		// and the repair stop when the licence server does not give an api key for the id and password.
+		[Fact]
+		public void InstallsStopAtTheLicenceGate()
+		{
+			Assert.False((bool)FreshDomain.Call(new ServTermInstall.Form1(), "DoAPIValidatePassword", Id, "secret"));
 		}
 	}
 

@@ -1,7 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Net;
+using System.Reflection;
+using System.Windows.Forms;
 using GalsaLix;
 using ServTermInstall;
 
@@ -22,28 +21,43 @@ public class FreshDomain : MarshalByRefObject
 		}
 	}
 
+	// A member of the installer's window, reached as its own handlers reach it.
+	public static object Call(Form1 form, string method, params object[] args)
+	{
+		return typeof(Form1).GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(form, args);
+	}
+
+	public static T Field<T>(Form1 form, string name)
+	{
+		return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).GetValue(form);
+	}
+
 	public string HardwareId()
 	{
 		return new Billing().GetHID();
 	}
 
-	// Where the program looks for its templates (ServerSetup, from Setup.ini), the template folders
-	// there (WebStuff.webDirs), every name on that page (Form1.GetWebDir), and the lines of the list the
-	// Load downloads, after the check ValidateURLFile makes (a Content-Length).
-	public string[][] TemplateList()
+	// The Load's template names (Form1.GetTemplateNames), as the page's list shows them.
+	public string[] TemplateNames()
 	{
-		string schema = ServerSetup.getInstance().RepoRootSchema;
-		var list = new List<string>();
-		HttpWebRequest request = (HttpWebRequest)WebRequest.Create(schema + "/list.php");
-		using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-		using (StreamReader reader = new StreamReader(response.GetResponseStream()))
-		{
-			if (response.ContentLength < 0)
-				throw new InvalidDataException("no Content-Length");
-			for (string line; (line = reader.ReadLine()) != null;)
-				list.Add(line);
-		}
-		var getWebDir = (IList<string>)typeof(Form1).GetMethod("GetWebDir").Invoke(null, new object[] { schema });
-		return new[] { new[] { schema }, new List<string>(WebStuff.webDirs(schema)).ToArray(), new List<string>(getWebDir).ToArray(), list.ToArray() };
+		Form1 form = new Form1();
+		Call(form, "GetTemplateNames");
+		ComboBox list = Field<ComboBox>(form, "cmbRestType");
+		string[] names = new string[list.Items.Count];
+		list.Items.CopyTo(names, 0);
+		return names;
+	}
+
+	// The terminal install's start with "I have a server" checked: T1's name and the POS password
+	// as the page holds them, AutoConnectToT1's code and the licence data it read from T1.
+	public string[] ConnectToT1(string t1Name, string password)
+	{
+		TalroLor.MyMessages.ErrMsgOutType = TalroLor.MyMessages.EM_LOG;
+		Form1 form = new Form1();
+		Field<CheckBox>(form, "cbHaveServer").Checked = true;
+		Field<TextBox>(form, "tbT1Name3").Text = t1Name;
+		Field<TextBox>(form, "tbHulaPosPass3").Text = password;
+		int rc = (int)Call(form, "AutoConnectToT1", password);
+		return new[] { rc.ToString(), Field<string>(form, "mAltaId"), Field<string>(form, "mAltaKey"), Field<string>(form, "mLocnStr"), Field<string>(form, "mLocnName") };
 	}
 }

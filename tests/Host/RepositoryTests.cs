@@ -5,8 +5,9 @@ using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 
-// The Load's template list, from the package-repository stand-in (stubs/repository/server.py, started
-// here) at the URI of a Setup.ini that the program finds through its own C:\HULAROOT.ini.
+// The Load's template list (Form1.GetTemplateNames, which downloads list.php), from the package-repository
+// stand-in (stubs/repository/server.py, started here) at the URI of a Setup.ini that the program finds
+// through its own C:\HULAROOT.ini.
 public class RepositoryTests : IDisposable
 {
 	private const int Port = 47392;
@@ -44,10 +45,6 @@ public class RepositoryTests : IDisposable
 	[Fact]
 	public void TemplateListComesFromTheRepository()
 	{
-		string[][] r = FreshDomain.Run(d => d.TemplateList());
-		Assert.Equal("http://127.0.0.1:" + Port + "/repos/hula/5.0/install/schema/", r[0][0]);
-		Assert.Equal(new[] { "Quick_Service/", "Table-Service/" }, r[1]);
-		Assert.Equal(new[] { "Parent Directory", "Quick_Service/", "Table-Service/", "list.php" }, r[2]);
-		Assert.Equal(new[] { "Quick_Service", "Table-Service" }, r[3]);
+		Assert.Equal(new[] { "Quick Service", "Table Service" }, FreshDomain.Run(d => d.TemplateNames()));
 	}
 }

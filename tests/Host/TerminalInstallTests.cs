@@ -2,34 +2,31 @@ using System.IO;
 using TalroLor;
 using Xunit;
 
-// The terminal install's way to the connector, by the calls the installer makes through its own
-// MyProcesses.RunCmd and FireWall: T1's share (a folder \\T1\hulapos$) connected with the NET stand-in,
-// the connector package installed by the MSIEXEC.exe stand-in into the HulaPOS folder of
-// C:\HULAROOT.ini, its firewall entry kept by the netsh.exe stand-in (timeouts of 5 s at most: a longer
-// one makes RunCmd show the wait cursor, which needs a display).
+// The terminal install's way to its server T1, through the installer's own steps: AutoConnectToT1
+// maps T1's share (a folder \\T1\hulapos$, which the NET stand-in connects) and reads the licence data
+// of T1's install.dat, written here by the program's own xHexdIni as the server install leaves it;
+// then the connector gets its firewall entry (FireWall.AddToFirewall, through the netsh.exe stand-in).
 public class TerminalInstallTests
 {
 	[Fact]
-	public void ConnectorComesFromT1AndGetsItsFirewallEntry()
+	public void LicenceDataComesFromT1AndTheConnectorGetsItsFirewallEntry()
 	{
 		using (var s = new StandIns())
 		{
 			Directory.CreateDirectory("\\\\T1\\hulapos$");
-			Assert.Contains("completed successfully", MyProcesses.RunCmd("net", "use \\\\T1\\hulapos$ /USER:HULAPOS \"pw\"", true, 5000, true));
-			Assert.Contains("\\\\T1\\hulapos$", MyProcesses.RunCmd("net", "use", true, 5000));
-			Assert.Contains("deleted successfully", MyProcesses.RunCmd("net", "use \\\\T1\\hulapos$ /D", true, 5000));
-			Assert.Contains("network path was not found", MyProcesses.RunCmd("net", "use \\\\T2\\hulapos$", true, 5000) + MyProcesses.RunCmdError);
+			xHexdIni ini = new xHexdIni();
+			ini.IniWriteValue("ACONN", "ALTAID", "1001");
+			ini.IniWriteValue("ACONN", "APK", "T1APIKEY0001");
+			ini.IniWriteValue("ACONN", "LOCN", "7");
+			ini.IniWriteValue("ACONN", "LOCA_NAME", "Main Street");
+			Assert.True(ini.WriteIni("\\\\T1\\hulapos$\\install\\install.dat", true));
 
-			Directory.CreateDirectory(Path.Combine(s.Dir, "HulaPOS", "connector"));
-			File.WriteAllText("C:\\HULAROOT.ini", Path.Combine(s.Dir, "HulaPOS") + "\n");
-			File.WriteAllText("BralaVelSetup.msi", "Connector\\BralaVel.exe\n");
-			MyProcesses.RunCmd("MSIEXEC.exe", "/i \"" + Path.Combine(s.Dir, "bralaVelSetup.msi").Replace('/', '\\') + "\" /qb", true, 5000);
-			string exe = Path.Combine(s.Dir, "HulaPOS", "connector", "BralaVel.exe");
-			MyProcesses.RunCmd(exe, "-fromSetup", true, 5000);
+			// 1: mapped with the POS user's password
+			Assert.Equal(new[] { "1", "1001", "T1APIKEY0001", "7", "Main Street" }, FreshDomain.Run(d => d.ConnectToT1("T1", "pw")));
+			Assert.Equal(new[] { "0", "", "", "", "" }, FreshDomain.Run(d => d.ConnectToT1("T2", "pw")));
+
 			var addToFirewall = typeof(MyProcesses).Assembly.GetType("TalroLor.FireWall").GetMethod("AddToFirewall");
-			Assert.True((bool)addToFirewall.Invoke(null, new object[] { exe, "BralaVel", false }));
-			Assert.Equal("BralaVel|" + exe.Replace('/', '\\') + "\n", File.ReadAllText("firewall.txt"));
-			Assert.Contains("Connector\\BralaVel.exe -fromSetup\n", s.Log);
+			Assert.True((bool)addToFirewall.Invoke(null, new object[] { Path.Combine(s.Dir, "HulaPOS/Connector\\BralaVel.exe"), "BralaVel", false }));
 		}
 	}
 }

@@ -1,29 +1,58 @@
-using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using ServTermInstall;
+using TalroLor;
 using Xunit;
 
-// The uninstall's database removal (Form1.RemoveHulaSqlDb's statements, through the program's own
-// Form1.RunPGSqlCmd) against the PostgreSQL server of the tests (stubs/postgres.sh, port in PGPORT),
-// on a POS database and user made here as an installation leaves them.
+// The uninstall through the installer's own steps: the terminal number that DoAPIUninstall hands back
+// to DoUninstall, and RemoveHulaSqlDb against the PostgreSQL server of the tests (stubs/postgres.sh,
+// port in PGPORT; the code's \pgsql\bin\psql.exe is the link /pgsql that test.sh makes), on a POS
+// database and user made here as an installation leaves them.
 public class UninstallTests
 {
 	private static string Psql(string sql, string db)
 	{
-		return (string)typeof(Form1).GetMethod("RunPGSqlCmd").Invoke(null, new object[] { "/usr/bin/psql", "postgres", "pgadmin00", sql, db });
+		return Form1.RunPGSqlCmd("/usr/bin/psql", "postgres", "pgadmin00", sql, db);
+	}
+
+	private static int DoAPIUninstall(string termNoBox)
+	{
+		Form1 form = new Form1();
+		FreshDomain.Field<TextBox>(form, "tbUninTermNo").Text = termNoBox;
+		object[] args = { 0 };
+		FreshDomain.Call(form, "DoAPIUninstall", args);
+		return (int)args[0];
+	}
+
+	[Fact]
+	public void TerminalNumberComesFromTheInstallDataElseFromThePage()
+	{
+		using (var s = new StandIns())
+		{
+			// the application root as the Load sets it
+			string appRootDir = Path.Combine(s.Dir, "HulaPOS") + "/";
+			typeof(Form1).GetField("appRootDir", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, appRootDir);
+			Assert.Equal(3, DoAPIUninstall("3"));
+
+			Directory.CreateDirectory(appRootDir + "install");
+			xHexdIni ini = new xHexdIni();
+			ini.IniWriteValue("ACONN", "TERM", "1");
+			Assert.True(ini.WriteIni(appRootDir + "install/install.dat", true));
+			Assert.Equal(1, DoAPIUninstall("3"));
+		}
 	}
 
 	[Fact]
 	public void PosDatabaseAndUserAreDropped()
 	{
-		TalroLor.MyMessages.ErrMsgOutType = TalroLor.MyMessages.EM_LOG;
+		MyMessages.ErrMsgOutType = MyMessages.EM_LOG;
 		Psql("drop database if exists posdb", "");
 		Psql("drop user if exists posdb", "");
 		Psql("create user posdb with password 'posdb'", "");
 		Psql("create database posdb owner posdb", "");
 		Psql("create table e0 (id int)", "posdb");
-		Assert.Contains("count", Psql("select count(*) from e0", "posdb"));
-		Assert.Contains("DROP DATABASE", Psql("drop database posdb", ""));
-		Assert.Contains("DROP ROLE", Psql("drop user posdb", ""));
+		FreshDomain.Call(new Form1(), "RemoveHulaSqlDb");
 		Assert.DoesNotContain("posdb", Psql("\\l", null) + Psql("\\du", null));
 	}
 }

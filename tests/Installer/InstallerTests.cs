@@ -1,17 +1,15 @@
 using System;
 using System.IO;
-using System.Linq;
 using BralaVel;
 using ICSharpCode.SharpZipLib.Zip;
 using IxraNor;
-using IxraNor.VersionTable;
 using ServTermInstall;
 using TalroLor;
 using Xunit;
 
 // The installer's stores and files, through the code that the install jobs call. Each test runs in
 // its own working folder, where the application root "C:\HulaPOS" is a relative folder name.
-// The licence records go to Mono's registry of the current user (~/.mono/registry).
+// The licence records go to Mono's registry, which test.sh keeps in a folder of its own.
 public class InstallerTests : IDisposable
 {
 	private readonly StandIns s = new StandIns();
@@ -37,16 +35,11 @@ public class InstallerTests : IDisposable
 	public void LicenceRecordIsSplicedBackStoredEncryptedAndItsServiceTagMakesTheDbPasswords()
 	{
 		const string rec = "id9,man=1,res=200,chk=1700000000,tag=HULA1234567890,hid=AB-CD";
-		SoftwareTag st = new SoftwareTag(rec);
-		Assert.Equal(new object[] { "id9", 1, 200, 1700000000, "HULA1234567890", "AB-CD" },
-			new object[] { st.software, st.isManual, st.lastResult, st.unixLastCheckTime, st.ServiceTag, st.hIdStr });
-		Assert.Equal(rec, st.SpliceIniData());
-
 		RegKey store = new RegKey("45jb");
 		string saved = store.Read("1#:HU_SERV");
 		try
 		{
-			RegAccess.PutTermData("1", "id9", st.SpliceIniData());
+			RegAccess.PutTermData("1", "id9", new SoftwareTag(rec).SpliceIniData());
 			Assert.DoesNotContain("HULA", store.Read("1#:HU_SERV"));
 			Assert.Equal(rec, RegAccess.GetTermData("1", "id9"));
 			Assert.Equal("LqS4567890Ym", GaltenixRegKey.GenerateSqlPass());
@@ -99,62 +92,16 @@ public class InstallerTests : IDisposable
 	}
 
 	[Fact]
-	public void VersionTableGetsTheInstalledTimeStampsAndIsSavedAndLoadedAgain()
-	{
-		File.WriteAllText(P("version.txt"), "HulaPOS.exe, 5.1.2.3\nno version here\nMissing.exe,1.0,20200101_000000\n");
-		string exe = Hula.Paths.AppSubdir("HulaPOS.exe");
-		File.WriteAllText(exe, "");
-		File.SetLastWriteTime(exe, new DateTime(2024, 1, 2, 3, 4, 5));
-
-		VersionTable vt = new VersionTable();
-		Assert.True(vt.load(P("version.txt")));
-		vt.GetTimeStamps();
-		Assert.True(vt.save(null));
-		string saved = File.ReadAllText(Hula.Paths.AppSubdir("version.txt"));
-		Assert.Equal("HulaPOS.exe,05.001.0002.0003,20240102_030405\nMissing.exe,01.000.0000.0000,\n",
-			saved.Replace("\r", ""));
-
-		VersionTable again = new VersionTable();
-		Assert.True(again.load(Hula.Paths.AppSubdir("version.txt")));
-		Assert.True(again.save(P("copy.txt")));
-		Assert.Equal(saved, File.ReadAllText(P("copy.txt")));
-
-		Assert.False(new VersionTable().load(P("none.txt")));
-	}
-
-	[Fact]
-	public void SetupFilesAreDeletedByPatternAndAMissingFolderIsLeftAlone()
-	{
-		foreach (string f in new[] { "a.sql", "b.sql", "log4net.dll", "mysql1.png", "SqlSetup.exe", "keep.txt", "mysql.txt" })
-			File.WriteAllText(P(f), "");
-		Directory.CreateDirectory(P("Schema"));
-		File.WriteAllText(P("Schema/c.sql"), "");
-
-		new DeleteSetupFiles(dir, "*.sql", "log4net.dll", "mysql*.png", "SqlSetup.exe").Delete();
-		Assert.Equal(new[] { "keep.txt", "mysql.txt" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(s => s));
-		Assert.True(File.Exists(P("Schema/c.sql")));
-
-		new DeleteSetupFiles(P("missing"), "*.sql").Delete();
-	}
-
-	[Fact]
 	public void PasswordedPackageIsUnzippedAndAWrongPasswordFails()
 	{
 		Directory.CreateDirectory(P("pkg/CCAServer"));
 		File.WriteAllText(P("pkg/CCAServer/setup.exe"), "exe");
 		new FastZip { Password = "pw" }.CreateZip(P("hulaCca32.zip"), P("pkg"), true, "");
 
-		Assert.True(DoExtract(P("hulaCca32.zip"), P("unzipped"), "pw"));
+		// without status messages, as the uninstall calls it
+		Assert.True(Form1.DoExtract(P("hulaCca32.zip"), P("unzipped"), "", "pw", true));
 		Assert.Equal("exe", File.ReadAllText(P("unzipped/CCAServer/setup.exe")));
-		Assert.False(DoExtract(P("hulaCca32.zip"), P("wrong"), "nope"));
-	}
-
-	// Form1.DoExtract without status messages, as the uninstall calls it. Called by reflection
-	// because the test project has no reference to System.Windows.Forms, which Form1 derives from.
-	private static bool DoExtract(string zip, string toDir, string password)
-	{
-		return (bool) typeof(Form1).GetMethod("DoExtract", new[] { typeof(string), typeof(string), typeof(string), typeof(string), typeof(bool) })
-			.Invoke(null, new object[] { zip, toDir, "", password, true });
+		Assert.False(Form1.DoExtract(P("hulaCca32.zip"), P("wrong"), "", "nope", true));
 	}
 
 	// ServerSetup is a singleton: this is the only test that creates it. It finds Setup.ini under

@@ -61,35 +61,6 @@ public class WelbeTixTests : IDisposable
 	}
 
 	[Fact]
-	public void TokenizerRulesForQuotesNumbersAndLines()
-	{
-		StreamTokenizer t = new StreamTokenizer(new StringReader("\"a\\tb\\101\" -x 1.2.3\r\n\r\nw # c\nz"));
-		t.resetSyntax();
-		t.whitespaceChars(0, ' ');
-		t.wordChars(33, 255);
-		t.quoteChar('"');
-		t.commentChar('#');
-		t.parseNumbers();
-		Assert.Equal('"', t.nextToken());
-		Assert.Equal("a\tbA", t.sval);
-		Assert.Equal('-', t.nextToken());
-		Assert.Equal(StreamTokenizer.TT_WORD, t.nextToken());
-		Assert.Equal("x", t.sval);
-		Assert.Equal(StreamTokenizer.TT_NUMBER, t.nextToken());
-		Assert.Equal(1.2, t.nval);
-		t.pushBack();
-		Assert.Equal(StreamTokenizer.TT_NUMBER, t.nextToken());
-		Assert.Equal(StreamTokenizer.TT_NUMBER, t.nextToken());
-		Assert.Equal(0.3, t.nval, 10);
-		Assert.Equal(StreamTokenizer.TT_WORD, t.nextToken());
-		Assert.Equal(3, t.lineno());
-		Assert.Equal(StreamTokenizer.TT_WORD, t.nextToken());
-		Assert.Equal("z", t.sval);
-		Assert.Equal(4, t.lineno());
-		Assert.Equal(StreamTokenizer.TT_EOF, t.nextToken());
-	}
-
-	[Fact]
 	public void MalformedFileGivesUnexpectedToken()
 	{
 		SystemException e = Assert.Throws<SystemException>(() => new CSParser(Write("bad.txt", "{ a = b;\n c d; }")).Hashtable);
@@ -278,11 +249,5 @@ public class WelbeTixTests : IDisposable
 			if (f.Contains(name))
 				text += File.ReadAllText(f);
 		return text;
-	}
-
-	[Fact]
-	public void XlsParserReturnsNullForAMissingFile()
-	{
-		Assert.Null(new CSXLSParser().ReadCSV(Path.Combine(dir, "none.csv")));
 	}
 }

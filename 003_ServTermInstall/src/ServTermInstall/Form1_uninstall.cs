@@ -137,7 +137,7 @@ namespace ServTermInstall
 
                 testDllStatus = true;
 
-                if (!DoAPIUninstall())
+                if (!DoAPIUninstall(out term))
                 {
                     testDllStatus = false;
                     logger.Debug("Error uninstalling the API");
@@ -404,9 +404,10 @@ namespace ServTermInstall
             }
         }
 
-        public bool DoAPIUninstall()
+        public bool DoAPIUninstall(out int term)
         {
             bool ret = false;
+            term = 0;
 
             try
             {
@@ -421,7 +422,6 @@ namespace ServTermInstall
                     }
                 }
 
-                int term;
                 string s2 = iniFile.IniReadValue("ACONN", "TERM");
 
                 if(!Int32.TryParse(s2, out term))
