@@ -29,7 +29,7 @@ public class FreshDomain : MarshalByRefObject
 
 	public static T Field<T>(Form1 form, string name)
 	{
-		return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).GetValue(form);
+		return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
 	}
 
 	public string HardwareId()

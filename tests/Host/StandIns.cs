@@ -22,8 +22,6 @@ public sealed class StandIns : IDisposable
 		TalroLor.MyMessages.ErrMsgOutType = TalroLor.MyMessages.EM_LOG;
 	}
 
-	public string Log { get { return File.ReadAllText(Path.Combine(Dir, "commands.log")); } }
-
 	public void Dispose()
 	{
 		Environment.SetEnvironmentVariable("PATH", oldPath);
