@@ -114,6 +114,7 @@ namespace WelbeTix
 				System.IO.FileStream data = SupportClass.RandomAccessFileSupport.CreateRandomAccessFile(aFile, "rw");
 				sbyte[] filedata = decodeBuffer(aString);
 				SupportClass.RandomAccessFileSupport.WriteRandomFile(filedata, data);
+				data.SetLength(filedata.Length);
 				data.Close();
 				return filedata;
 			}
@@ -250,15 +251,20 @@ namespace WelbeTix
 		}
 		public static System.Collections.Hashtable readHashTable(System.IO.FileInfo file)
 		{
+			System.IO.BinaryReader ois = null;
 			try
 			{
-				System.IO.BinaryReader ois = new System.IO.BinaryReader(new System.IO.FileStream(file.FullName, System.IO.FileMode.Open, System.IO.FileAccess.Read));
+				ois = new System.IO.BinaryReader(new System.IO.FileStream(file.FullName, System.IO.FileMode.Open, System.IO.FileAccess.Read));
 				Hashtable hash = (Hashtable) SupportClass.Deserialize(ois);
-				ois.Close();
 				return hash;
 			}
 			catch (System.Exception)
 			{	
+			}
+			finally
+			{
+				if (ois != null)
+					ois.Close();
 			}
 		    return null;
 		}

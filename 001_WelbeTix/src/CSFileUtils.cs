@@ -109,16 +109,21 @@ namespace WelbeTix
 		/// <summary> Reads a hash table from the file; returns null if it can not be read.</summary>
 		public static System.Collections.Hashtable readHashTable(FileInfo file)
 		{
+			System.IO.BinaryReader input = null;
 			try
 			{
-				System.IO.BinaryReader input = new System.IO.BinaryReader(new System.IO.FileStream(file.FullName, System.IO.FileMode.Open, System.IO.FileAccess.Read));
+				input = new System.IO.BinaryReader(new System.IO.FileStream(file.FullName, System.IO.FileMode.Open, System.IO.FileAccess.Read));
 				System.Collections.Hashtable hash = (System.Collections.Hashtable) SupportClass.Deserialize(input);
-				input.Close();
 				return hash;
 			}
 			catch (System.Exception e)
 			{
 				System.Console.WriteLine(e);
+			}
+			finally
+			{
+				if (input != null)
+					input.Close();
 			}
 			return null;
 		}

@@ -71,24 +71,27 @@ namespace WelbeTix
 
 
 		/// <summary>
-		/// Closes the reader after a successful parse and clears sourceFile, so a later parse error
-		/// on this instance cannot report the file name.
+		/// Closes the reader after each parse, and clears sourceFile after a successful one, so a
+		/// later parse error on this instance cannot report the file name.
 		/// </summary>
 		private object makeObjectCumExceptionCatcher()
 		{
 			try
 			{
 				object aObject = this.makeObject();
-				if(fileReader != null )
-				{
-					fileReader.Close();
-				}
 				this.sourceFile = null;
 				return aObject;
 			}
 			catch (IOException )
 			{
 				throw new SystemException("Unexpected IOException thrown");
+			}
+			finally
+			{
+				if(fileReader != null )
+				{
+					fileReader.Close();
+				}
 			}
 			
 		}
@@ -168,11 +171,11 @@ namespace WelbeTix
 
 				//convertng 'NO' to false and 'YES' to true values.
 				//because file was writting with these values..
-				if(val.GetType().Equals(typeof(string)) && ((string) val).ToLower().Equals("no"))
+				if(val is string && ((string) val).ToLower().Equals("no"))
 				{
 					val = false;
 				}
-				if(val.GetType().Equals(typeof(string)) && ((string) val).ToLower().Equals("yes"))
+				if(val is string && ((string) val).ToLower().Equals("yes"))
 				{
 					val = true;
 				}

@@ -19,8 +19,7 @@ namespace WelbeTix
 		private FileInfo outputFile=null;
 
 		/// <summary>
-		/// The buffer is never cleared, so each later print on one instance returns the earlier
-		/// output followed by the new text.
+		/// The buffer is started again by each print, so it holds only the latest output.
 		/// </summary>
 		private StringBuilder stringToCopy;
 
@@ -55,6 +54,7 @@ namespace WelbeTix
 		/// <returns></returns>
 		public virtual string printToScreen(object a)
 		{
+			InitBlock();
 			this.printObject(a,0);
 			return this.stringToCopy.ToString();
 		}
@@ -63,6 +63,7 @@ namespace WelbeTix
 		{
 			try 
 			{ 
+				InitBlock();
 				this.printObject(a,0);
 				if (useLocks)
 				{
@@ -108,7 +109,7 @@ namespace WelbeTix
 			}
 			else if (t is string)
 			{
-				this.debug("\""+t+"\"");
+				this.debug("\""+((string)t).Replace("\\","\\\\").Replace("\"","\\\"")+"\"");
 			}
 			else if (t is DateTime)
 			{
@@ -153,7 +154,7 @@ namespace WelbeTix
 				object key=eKeys.Current;
 				printTab(tab);
 				// Keys are always quoted, so integer keys are read back as strings.
-				debug("\""+key+"\" = ");
+				debug("\""+key.ToString().Replace("\\","\\\\").Replace("\"","\\\"")+"\" = ");
 				this.printObject(t[key],tab);
 				this.debugln(";");
 			}

@@ -30,7 +30,7 @@ namespace WelbeTix
 			ArrayList stringsVector = CSUtils.getPartVectorForString(zippedString, maxStringLen);
 			
 			System.String pageContent = null;
-			System.String sessionID = urlAddress + ":" + portNumber + "/scripts/WebObjects.exe/" + applicationName + ".woa/-/CPPolComand.wo";
+			System.String sessionID = CSTransport.sessionID(urlAddress + ":" + portNumber + "/scripts/WebObjects.exe/" + applicationName + ".woa/-/CPPolComand.wo");
 			
 			System.Console.Out.WriteLine("SessionID:" + sessionID);
 			

@@ -222,7 +222,7 @@ namespace WelbeTix
 				{
 					if (!System.Convert.IsDBNull(row[i]))
 					{
-						stream.Write("" + QUOTE + row[i] + QUOTE);
+						stream.Write("" + QUOTE + row[i].ToString().Replace("" + QUOTE, "" + QUOTE + QUOTE) + QUOTE);
 					}
 					if (i < count - 1)
 					{

@@ -39,8 +39,14 @@ namespace WelbeTix
 			// same instance afterwards would write to a closed file writer.
 			w = new XmlTextWriter(file.FullName, System.Text.Encoding.UTF8);
 			
-			hashToXML(inputHash);
-			w.Close();
+			try
+			{
+				hashToXML(inputHash);
+			}
+			finally
+			{
+				w.Close();
+			}
 		}
 		
 		
@@ -57,12 +63,17 @@ namespace WelbeTix
 			{
 				System.Object key = tempEnumerator.Current;
 				w.WriteStartElement("entry");
-				// Each entry is written as a key element followed by either a vector element or a
-				// single typed value element.
+				// Each entry is written as a key element followed by either a vector element, a
+				// hashtable element or a single typed value element.
 				if (hash[key].GetType().Name.Equals("ArrayList"))
 				{
 					w.WriteElementString(key.GetType().Name.ToLower(), key.ToString());
 					ArrayListToXML((System.Collections.ArrayList) hash[key], w);
+				}
+				else if (hash[key].GetType().Name.Equals("Hashtable"))
+				{
+					w.WriteElementString(key.GetType().Name.ToLower(), key.ToString());
+					hashToXML((System.Collections.Hashtable) hash[key]);
 				}
 				else
 				{

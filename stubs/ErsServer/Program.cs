@@ -1,7 +1,8 @@
 // Stand-in for the remote "ERS" web application that WelbeTix.CSTransport talks to; the real
 // application cannot be had here. It listens on 127.0.0.1 at the port given on its command line,
-// serves a page with a session id between the ~~~ markers for CSTransport.sessionID, takes the
-// parts that sendCommand posts to .../wo/<session>/<i>.0.3, joins them when the last one arrives,
+// serves a page with a new session id between the ~~~ markers for CSTransport.sessionID, takes the
+// parts that sendCommand posts to .../wo/<session>/<i>.0.3 of a session it served (other sessions
+// are refused), joins them when the last one arrives,
 // decodes the command as CS16Coder encodes it and answers with an encoded response (OK and DATA)
 // built from that command.
 using System;
@@ -17,6 +18,7 @@ namespace ErsServer
 	{
 		private const string MARK = "~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~";
 		private static Hashtable parts = new Hashtable();
+		private static Hashtable sessions = new Hashtable();
 
 		public static void Main(string[] args)
 		{
@@ -30,7 +32,7 @@ namespace ErsServer
 				string reply;
 				try
 				{
-					reply = context.Request.HttpMethod == "POST" ? TakePart(context.Request) : MARK + Guid.NewGuid().ToString("N") + MARK;
+					reply = context.Request.HttpMethod == "POST" ? TakePart(context.Request) : MARK + NewSession() + MARK;
 				}
 				catch (Exception e)
 				{
@@ -42,6 +44,13 @@ namespace ErsServer
 				context.Response.OutputStream.Write(body, 0, body.Length);
 				context.Response.Close();
 			}
+		}
+
+		private static string NewSession()
+		{
+			string session = Guid.NewGuid().ToString("N");
+			sessions[session] = session;
+			return session;
 		}
 
 		/// <summary> Keeps a posted part; the last part of a command gets the encoded response.</summary>
@@ -56,6 +65,8 @@ namespace ErsServer
 			}
 			string path = request.Url.AbsolutePath;
 			string session = path.Substring(0, path.LastIndexOf('/'));
+			if (!sessions.Contains(session.Substring(session.LastIndexOf('/') + 1)))
+				throw new Exception("No session " + session);
 			int total = int.Parse((string) form["TOTAL_PART"]);
 			int index = int.Parse((string) form["PART_INDEX"]);
 			if (index == 1)

@@ -58,6 +58,7 @@ public class WelbeTixTests : IDisposable
 		Assert.Equal("v", ((Hashtable) h["map"])["k"]);
 		Assert.Equal(1.5, h["x"]);
 		Assert.Equal(12, new CSParser(f.FullName).Hashtable["n"]);
+		Assert.Equal(1, new CSParser("{ d = ['31/12/2024']; n = 1; }").Hashtable["n"]);
 	}
 
 	[Fact]
@@ -80,6 +81,9 @@ public class WelbeTixTests : IDisposable
 		FileInfo f = new FileInfo(Path.Combine(dir, "out.txt"));
 		new CSPrinter(f).startPrintHashtable(Sample());
 		Assert.Equal("b c", ((ArrayList) new CSParser(f).Hashtable["LIST"])[1]);
+		Hashtable q = new Hashtable();
+		q["Q"] = "say \"hi\" in C:\\HulaPOS\\";
+		Assert.Equal(q["Q"], new CSParser(new CSPrinter().printToScreen(q)).Hashtable["Q"]);
 	}
 
 	[Fact]
@@ -91,6 +95,9 @@ public class WelbeTixTests : IDisposable
 		Assert.Equal(bytes, CS16Coder.decodeUnzipBuffer(CS16Coder.zipAndEncodeBuffer(bytes)));
 		FileInfo f = Write("in.bin", "file data");
 		FileInfo g = new FileInfo(Path.Combine(dir, "back.bin"));
+		CS16Coder.decodeBuffer(CS16Coder.encodeBuffer(f), g);
+		Assert.Equal("file data", File.ReadAllText(g.FullName));
+		File.WriteAllText(g.FullName, "older and longer file data");
 		CS16Coder.decodeBuffer(CS16Coder.encodeBuffer(f), g);
 		Assert.Equal("file data", File.ReadAllText(g.FullName));
 		Hashtable h = (Hashtable) CS16Coder.getDecodedObject(CS16Coder.zipAndEncodeBuffer(CS16Coder.hashToBytes(Sample())));
@@ -199,9 +206,10 @@ public class WelbeTixTests : IDisposable
 		t.Columns.Add("A");
 		t.Columns.Add("B");
 		t.Rows.Add("1", DBNull.Value);
+		t.Rows.Add("say \"hi\"", "2");
 		FileInfo f = new FileInfo(Path.Combine(dir, "t.csv"));
 		CSUtils.DataTableToCSV(t, f);
-		Assert.Equal(new[] { "\"A\",\"B\"", "\"1\"," }, File.ReadAllLines(f.FullName));
+		Assert.Equal(new[] { "\"A\",\"B\"", "\"1\",", "\"say \"\"hi\"\"\",\"2\"" }, File.ReadAllLines(f.FullName));
 	}
 
 	[Fact]
@@ -212,6 +220,7 @@ public class WelbeTixTests : IDisposable
 		Assert.Contains("<vector>", xml);
 		Assert.Contains("<double>2.5</double>", xml);
 		Assert.Contains("<int>4</int>", new CSXMLSerializer().SerializeHash(new CSParser("{ L = ({ N = 4; },); }").Hashtable));
+		Assert.Contains("<int>4</int>", new CSXMLSerializer().SerializeHash(new CSParser("{ M = { N = 4; }; }").Hashtable));
 		FileInfo f = new FileInfo(Path.Combine(dir, "h.xml"));
 		new CSXMLSerializer().SerializeHashToFile(Sample(), f);
 		Assert.Contains("Main Street", File.ReadAllText(f.FullName));

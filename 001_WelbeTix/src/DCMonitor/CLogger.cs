@@ -164,6 +164,7 @@ namespace DCMonitor
 		
 		private void rollFileOver()
 		{
+		    this.logFile.Refresh();
 		    if( this.logFile.Exists )
 		    {
 		        DateTime curCreateDate  = this.logFile.CreationTime;
