@@ -20,6 +20,7 @@ namespace System.DirectoryServices
 		internal DirectoryEntries Owner;
 		public string Name { get; }
 		public string Path { get; }
+		public string SchemaClassName { get { return SchemaClass; } }
 
 		public DirectoryEntry(string path)
 		{

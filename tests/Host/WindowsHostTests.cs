@@ -54,6 +54,48 @@ public class WindowsHostTests : IDisposable
 		Assert.Equal(2, ComputerInfo.DoXpShare("hulapos$", dir, "HulaPOS Share"));
 	}
 
+	[Fact]
+	public void AdaptersAreListedAndTheirDhcpSettingReadFromTheLiveOnes()
+	{
+		// each adapter holds an IPv4 and an IPv6 address with one gateway, and reports DHCP; those that
+		// are down or have no IPv4 address (not IP-enabled) keep reporting it
+		File.WriteAllLines("wmi-state.txt", NetworkInterface.GetAllNetworkInterfaces().Where(n => n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+			.SelectMany(n => new[] { n.Id + ".IPAddress=10.1.2.3,fd00::5", n.Id + ".IPSubnet=255.255.255.0,64", n.Id + ".DefaultIPGateway=10.1.2.1", n.Id + ".DHCPEnabled=True" }));
+		TextWriter console = Console.Out;
+		StringWriter listing = new StringWriter();
+		Console.SetOut(listing);
+		try
+		{
+			NicInfo.ListIP();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.Contains("IP:10.1.2.3,255.255.255.0,10.1.2.1fd00::5,64,", listing.ToString());
+
+		NicInfo.setIP("10.1.2.4", "", "");
+		Assert.False(NicInfo.isUsingDHCP());
+	}
+
+	[Fact]
+	public void FolderWithASpaceIsSharedWithNet()
+	{
+		string folder = Path.Combine(dir, "Hula POS");
+		Directory.CreateDirectory(folder);
+		Assert.Equal(1, ComputerInfo.DoWin7ShareUsingNet("hulapos$", folder, "HulaPOS Share", "Administrator"));
+		Assert.Contains("Share.hulapos$=" + folder + "|", File.ReadAllLines("wmi-state.txt"));
+	}
+
+	// there is no domain here: a domain join fails and leaves the machine in its workgroup
+	[Fact]
+	public void DomainJoinDoesNotJoinAWorkgroupOfThatName()
+	{
+		Assert.NotEqual(0, NetworkInfo.domainJoin(null, "HULADOMAIN", null, "admin", "secret"));
+		string type;
+		Assert.Equal("WORKGROUP", ComputerInfo.GetDomainWorkGroupName(out type));
+	}
+
 	// Billing keeps the id in a static field: it is asked in a fresh AppDomain, as a new process asks it.
 	[Fact]
 	public void LicenceHardwareIdComesFromThisMachine()

@@ -1,5 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Text;
+using System.Threading;
 using BralaVel;
 using ICSharpCode.SharpZipLib.Zip;
 using IxraNor;
@@ -89,6 +92,83 @@ public class InstallerTests : IDisposable
 
 		Assert.True(back.ReadIni(P("install.dat"), true, 1));
 		Assert.False(back.isLoaded());
+	}
+
+	[Fact]
+	public void ExportedRegistryKeysWithAnEmptyValueReadBack()
+	{
+		string name = "T" + Guid.NewGuid().ToString("N").ToUpper();
+		try
+		{
+			new RegKey("45jb").Write(name, "");
+			Assert.True(GaltenixRegKey.WriteRegKeysToFile(P("Terminal.dat"), false));
+			Assert.True(GaltenixRegKey.ReadRegKeysFromFile(P("Terminal.dat"), false, false));
+		}
+		finally
+		{
+			GaltenixRegKey.DelKey(name);
+		}
+	}
+
+	[Fact]
+	public void SettingsFileWithoutExtensionOrWithAccentedLettersIsWrittenBackWhole()
+	{
+		Encoding latin1 = Encoding.GetEncoding("iso-8859-1");
+		File.WriteAllBytes(P("hwsetup"), latin1.GetBytes("[A]\r\nN=caf\u00e9\r\n"));
+		xHexdIni ini = new xHexdIni();
+		Assert.True(ini.ReadIni(P("hwsetup"), false));
+		ini.IniWriteValue("A", "M", "1");
+		Assert.True(ini.WriteIni(P("hwsetup"), false));
+		Assert.Equal(latin1.GetBytes("[A]\r\nN=caf\u00e9\r\nM=\"1\"\r\n"), File.ReadAllBytes(P("hwsetup")));
+
+		Assert.True(ini.WriteIni(P("install.dat"), true));
+		xHexdIni back = new xHexdIni();
+		Assert.True(back.ReadIni(P("install.dat"), true));
+		Assert.Equal("caf\u00e9", back.IniReadValue("A", "N"));
+	}
+
+	[Fact]
+	public void IniKeyIsSetInTheLastSectionAndOverAnEmptyValue()
+	{
+		File.WriteAllText(P("termmap.ini"), "[SETUP]\nTERMINAL=SERVER\n[TERMMAP]\nT1=\n");
+		GenericIni ini = new GenericIni(P("termmap.ini"));
+		Assert.Equal(0, ini.load());
+		Assert.True(ini.SetSectionKeyValue("TERMMAP", null, "T1", "POS1"));
+		Assert.True(ini.SetSectionKeyValue("TERMMAP", null, "T2", "POS2"));
+		Assert.Equal(new[] { "[SETUP]", "TERMINAL=SERVER", "[TERMMAP]", "T1=POS1", "T2=POS2" }, ini.list);
+	}
+
+	[Fact]
+	public void AmountConvertsToPenniesWhateverItsFractionDigits()
+	{
+		Assert.Equal("1250", GenericIni.DblStrToLStr("12.5"));
+		Assert.Equal("1234", GenericIni.DblStrToLStr("12.345"));
+		Assert.Equal("1200", GenericIni.DblStrToLStr("12"));
+	}
+
+	[Fact]
+	public void AmountsAreFormattedWholeUnderADecimalCommaLocale()
+	{
+		CultureInfo old = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal("12,34", GenericIni.DblToStr(12.34));
+			Assert.Equal("1234", GenericIni.DblToLStr(12.34));
+			Assert.Equal("12.34", GenericIni.LStrToDblStr("1234"));
+		}
+		finally
+		{
+			Thread.CurrentThread.CurrentCulture = old;
+		}
+	}
+
+	[Fact]
+	public void HiddenCommandWritingMoreThanAPipeHoldsReturnsAllItsOutput()
+	{
+		string output = MyProcesses.RunCmd("seq", "1 100000", true, 5000, true);
+		Assert.Equal(0, MyProcesses.RunCmdExitCode);
+		Assert.EndsWith("\n100000\n", output);
 	}
 
 	[Fact]

@@ -82,7 +82,8 @@ namespace BralaVel
         {
             string val = "";
 
-            if (len < 1)
+            // An empty string is still written as an encrypted block, which must be read past.
+            if (len < 0)
                 return val;
             int i = 0;
             byte[] buf = BitConverter.GetBytes(i);
@@ -96,9 +97,10 @@ namespace BralaVel
         public static bool WriteRegKeysToFile(string filename, bool doLog)
         {
             bool val = false;
+            BinaryWriter bw = null;
             try
             {
-                BinaryWriter bw = new BinaryWriter(File.Open(filename, FileMode.Create));
+                bw = new BinaryWriter(File.Open(filename, FileMode.Create));
 
                 string[] subKeys = GaltenixRegKey.SubKeys();
                 if (subKeys != null)
@@ -128,7 +130,6 @@ namespace BralaVel
                     }
                     WriteInt(bw, tot1);
                     WriteInt(bw, tot2);
-                    bw.Close();
                     val = true;
                 }
             }
@@ -136,12 +137,18 @@ namespace BralaVel
             {
                 logger.Error("WRK2F:" + ex.Message, ex);
             }
+            finally
+            {
+                if (bw != null)
+                    bw.Close();
+            }
             return val;
         }
 
         public static bool ReadRegKeysFromFile(string filename, bool toReg, bool doLog)
         {
             bool val = false;
+            BinaryReader br = null;
 
             try
             {
@@ -149,7 +156,7 @@ namespace BralaVel
                 if (!fi.Exists)
                     return val;
 
-                BinaryReader br = new BinaryReader(File.Open(filename, FileMode.Open));
+                br = new BinaryReader(File.Open(filename, FileMode.Open));
 
                 int cnt = 0;
                 byte[] buf = BitConverter.GetBytes(cnt);
@@ -203,12 +210,15 @@ namespace BralaVel
                     }
                     val = true;
                 }
-
-                br.Close();
             }
             catch (Exception ex)
             {
                 logger.Error("RRKFF:" + ex.Message, ex);
+            }
+            finally
+            {
+                if (br != null)
+                    br.Close();
             }
             return val;
         }

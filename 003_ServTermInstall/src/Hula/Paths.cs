@@ -42,12 +42,13 @@ namespace Hula
 		{
 			string val = defaultStr;
 			string fname = "C:\\" + key + ".ini";
+			TextReader reader = null;
 			try
 			{
 				FileInfo info = new FileInfo(fname);
 				if (info.Exists)
 				{
-					TextReader reader = new StreamReader(fname);
+					reader = new StreamReader(fname);
 					string line = reader.ReadLine();
 					if (line != null  &&  line.Length > 0)
 					{
@@ -55,11 +56,14 @@ namespace Hula
 						if (dirinfo.Exists)
 							val = line;
 					}
-					reader.Close();
 				}
 			}
 			catch
 			{
+			}
+			finally
+			{
+				if (reader != null) reader.Close();
 			}
 			return val;
 		}

@@ -183,7 +183,7 @@ namespace IxraNor
                     // The cast limits files to int range; larger lengths would overflow the count.
                     int fileLen = (int)fileInfo.Length;
                     byte[] buffer = new byte[fileLen];
-                    FileStream fs = new FileStream(filename, FileMode.Open);
+                    FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
                     BinaryReader br = new BinaryReader(fs);
                     br.Read(buffer, 0, fileLen);
                     fs.Close();
@@ -191,7 +191,7 @@ namespace IxraNor
                     if (decrypt)
                     {
                         // Encrypted files are read as ASCII text, decrypted, then turned back into
-                        // bytes, so characters outside ASCII do not survive the round trip.
+                        // bytes one per character (Latin-1), as WriteIni writes them.
                         tstr = Encoding.ASCII.GetString(buffer);
                         tstr = Simple3Des.SimpleTripleDesDecrypt(tstr);
 
@@ -199,7 +199,7 @@ namespace IxraNor
                         // disk.
                         fileLen = tstr.Length;
                         Array.Resize<byte>(ref buffer, fileLen);
-                        buffer = Encoding.ASCII.GetBytes(tstr);
+                        buffer = Encoding.GetEncoding("iso-8859-1").GetBytes(tstr);
                     }
 
                     StringBuilder lineBuilder = new StringBuilder(300);
@@ -239,7 +239,7 @@ namespace IxraNor
             bool ret = false;
             if (filename == null) return ret;
 
-            FileStream fs;
+            FileStream fs = null;
 
             int i;
             int nbytes = 0;
@@ -286,7 +286,7 @@ namespace IxraNor
                 }
                 else
                 {
-                    buf = Encoding.ASCII.GetBytes(result);
+                    buf = Encoding.GetEncoding("iso-8859-1").GetBytes(result);
                 }
 
                 bool debgFile = false;
@@ -328,6 +328,10 @@ namespace IxraNor
                 // The stage number shows how far the write got, e.g. 70 means the temp file exists
                 // but the old file was not yet deleted.
                 logger.Error("CRASH:WriteINI:s=" + stage.ToString() + ":" + ex.Message);
+            }
+            finally
+            {
+                if (fs != null) fs.Close();
             }
             return ret;
         }

@@ -57,6 +57,10 @@ namespace IxraNor
 					logger.Error("Reading registry "+ KeyName.ToUpper(), e);
 					return null;
 				}
+				finally
+				{
+					sk1.Close();
+				}
 			}
 		}
 	
@@ -73,6 +77,7 @@ namespace IxraNor
 				RegistryKey sk1 = rk.CreateSubKey(subKey);
 
 				sk1.SetValue(KeyName.ToUpper(),Value);
+				sk1.Close();
 				return true;
 			}
 			catch (Exception e)
@@ -89,10 +94,11 @@ namespace IxraNor
 			try
 			{
 				RegistryKey rk = baseRegistryKey ;
-				RegistryKey sk1 = rk.CreateSubKey(subKey);
+				RegistryKey sk1 = rk.OpenSubKey(subKey);
 				if (sk1 != null)
 				{
 					if (sk1.GetValue(KeyName) != null) exists = true;
+					sk1.Close();
 				}
 			}
 			catch (Exception e)
@@ -112,13 +118,14 @@ namespace IxraNor
 			try
 			{
 				RegistryKey rk = baseRegistryKey;
-				RegistryKey sk1 = rk.CreateSubKey(subKey);
+				RegistryKey sk1 = rk.OpenSubKey(subKey, true);
 				if (sk1 == null)
 					ret = true;		// dummy because key is not present
 				else
 				{
 					if (sk1.GetValue(KeyName) != null)
 						sk1.DeleteValue(KeyName);
+					sk1.Close();
 					ret = true;
 				}
 			}
@@ -140,7 +147,10 @@ namespace IxraNor
 				RegistryKey rk = baseRegistryKey ;
 				RegistryKey sk1 = rk.OpenSubKey(subKey);
 				if (sk1 != null) // DeleteSubKeyTree requires the key to exist
+				{
+					sk1.Close();
 					rk.DeleteSubKeyTree(subKey);
+				}
 
 				return true;
 			}
@@ -163,6 +173,7 @@ namespace IxraNor
 			if (sk1 != null)
 			{
 				values = sk1.GetValueNames();
+				sk1.Close();
 			}
             return values;
 		}
@@ -177,7 +188,7 @@ namespace IxraNor
 				RegistryKey rk = baseRegistryKey;
 				RegistryKey sk1 = rk.OpenSubKey(subKey);
 				if (sk1 != null)
-					return sk1.SubKeyCount;
+					using (sk1) return sk1.SubKeyCount;
 				else
 					return 0;
 			}
@@ -195,7 +206,7 @@ namespace IxraNor
 				RegistryKey rk = baseRegistryKey;
 				RegistryKey sk1 = rk.OpenSubKey(subKey);
 				if (sk1 != null)
-					return sk1.ValueCount;
+					using (sk1) return sk1.ValueCount;
 				else
 					return 0;
 			}

@@ -1,6 +1,7 @@
 #region USINGS
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
 using System.Net;
 using System.Management;
@@ -195,16 +196,15 @@ namespace TalroLor
             try
             {
                 string cmd = "NET";
-                // All three values are pasted unquoted into one NET command line, so any value
-                // holding command-line metacharacters aborts the share with rcode 0.
+                // All three values are pasted into one NET command line, so any value holding
+                // command-line metacharacters aborts the share with rcode 0.
                 if (!IsSafeCmdValue(shareName) || !IsSafeCmdValue(folder) || !IsSafeCmdValue(userName))
                 {
                     MyMessages.LogMsg("Share rejected: invalid characters in share arguments");
                     return rcode;
                 }
-                // The values are not quoted, so a folder path containing spaces splits into
-                // separate arguments.
-                string args = "share " + shareName + @"=" + folder + " /GRANT:" + userName + ",FULL";
+                // The folder is quoted, so a path containing spaces stays one argument.
+                string args = "share " + shareName + "=\"" + folder + "\" /GRANT:" + userName + ",FULL";
                 retStr = MyProcesses.RunCmd(cmd, args, true, 2500);
                 // The checks only match NET's English success texts; on a localized Windows every
                 // result falls through to 0 and is only logged.
@@ -256,12 +256,9 @@ namespace TalroLor
                 string cmd = "NET";
                 string args = "SHARE";
                 retStr = MyProcesses.RunCmd(cmd, args, true, 2500);
-                // This is a plain substring search over the whole NET SHARE listing, so a name
-                // that is part of another share name or path also returns true.
-                int i = retStr.IndexOf(shareName, StringComparison.OrdinalIgnoreCase);
-                // Position 0 is never a match, which is fine since the listing begins with a
-                // header line.
-                if (i > 0)
+                // The name must start a line of the NET SHARE listing and end at a space or the
+                // line end, so a name that is only part of another share name or path is no match.
+                if (Regex.IsMatch(retStr, "^" + Regex.Escape(shareName) + @"\s", RegexOptions.Multiline | RegexOptions.IgnoreCase))
                     rcode = true;
                 else
                 {
@@ -362,8 +359,7 @@ namespace TalroLor
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher(queryStr, "select * from win32_share");
                 ManagementObjectCollection shareItem = searcher.Get();
                 int i = 0;
-                // The array holds at most 20 disk shares; a 21st throws IndexOutOfRange, the catch
-                // reports it and the unresized 20-slot array is returned.
+                // The array starts with 20 slots and grows by 20 whenever it is full.
                 int shareCount = 20;
                 string printStr;
                 bool procRc;
@@ -387,6 +383,8 @@ namespace TalroLor
                         if (!printStr.StartsWith("PRINT"))
                         {
                             // direcory share
+                            if (i == shares.Length)
+                                Array.Resize(ref shares, i + shareCount);
                             shares[i++] = s["name"].ToString();
                         }
                     }

@@ -22,8 +22,7 @@ namespace TalroLor
                 MyMessages.ErrMsg("ERROR STILL HAS THE /");
             }
             path = path.Replace("\"", "");
-            if (desc != null)
-                desc = desc.Replace("\"", "");
+            desc = (desc ?? "").Replace("\"", "");
 
             if (isWin7)
             {

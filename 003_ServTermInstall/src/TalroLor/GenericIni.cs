@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace TalroLor {
@@ -247,8 +248,8 @@ namespace TalroLor {
                         }
                     } else {
                         // A missing key is inserted just before the next header so it stays inside
-                        // the section. If the section is the last in the file, nothing is added
-                        // and false is returned.
+                        // the section. If the section is the last in the file, it is added at the
+                        // end below.
                         if (isNewSection(l)) {
                             newSectionIndex = i;    // insert entry just before this
                             string reStr = key + "=" + val;
@@ -258,16 +259,18 @@ namespace TalroLor {
                         }
                         if (isKeyMatch(key, l)) {    // keys
                             int q = l.IndexOf('=');
-                            // A key line with nothing after '=' is not counted as a match, so the
-                            // search goes on. The key may then be inserted again before the next
-                            // header.
-                            if (q>0 && l.Length > q + 1) {
+                            // A key line with nothing after '=' is replaced as well.
+                            if (q>0) {
                                 this.list[i] = key + '=' + val;
                                 res = true;
                                 break;
                             }
                         }
                     }
+                }
+                if (secHit && !res) {   // the section runs to the end of the file
+                    list.Add(key + "=" + val);
+                    res = true;
                 }
             } catch (Exception ex) {
                     MyMessages.ErrMsg("Crash SetSectionKeyValue:" + ex.Message);
@@ -330,8 +333,8 @@ namespace TalroLor {
             string s = val.ToString("0.00");
             int m = s.IndexOf('.');
             // Cuts off anything past two decimals. With a "0.00" format there normally is nothing
-            // to cut, and with no '.' (m is -1) the test is false.
-            if (m+3<s.Length) s=s.Substring(0,m+3);
+            // to cut, and with no '.' (m is -1, e.g. a decimal comma) nothing is cut.
+            if (m >= 0 && m+3<s.Length) s=s.Substring(0,m+3);
             return s;
         }
         /// <summary>
@@ -339,7 +342,7 @@ namespace TalroLor {
         /// rather than rounded.
         /// </summary>
         public static string DblToLStr (double val) {
-            string s = ((val * 100.0)).ToString("0.00");
+            string s = ((val * 100.0)).ToString("0.00", CultureInfo.InvariantCulture);
             int m = s.IndexOf('.');
             if (m > 0) {
                 s = s.Substring(0, m);
@@ -360,7 +363,7 @@ namespace TalroLor {
                 q = -q;
             }
             if (q > 99) {
-                r = (q / 100.0).ToString("0.00");
+                r = (q / 100.0).ToString("0.00", CultureInfo.InvariantCulture);
             } else {
                 r = "0." + q.ToString("00");
             }
@@ -380,16 +383,19 @@ namespace TalroLor {
             if (m>0) {
                 int.TryParse(v.Substring(0,m), out a);
                 if (v.Length > m + 1) {
-                    int.TryParse(v.Substring(m+1),out d);
-                    r = a.ToString() + d.ToString("00");
+                    // Only the first two fraction digits are pennies: "12.5" gives 1250, "12.345" 1234.
+                    int.TryParse(v.Substring(m+1).PadRight(2, '0').Substring(0, 2),out d);
+                    // The whole part of "-0.50" parses as 0, so its sign is taken from the text.
+                    r = (a == 0 && v.TrimStart().StartsWith("-") ? "-" : "") + a.ToString() + d.ToString("00");
                 } else r = a.ToString()+"00";
             } else if (m == 0) {
                 if (v.Length > 1) {
-                    int.TryParse(v.Substring(1),out d);
+                    int.TryParse(v.Substring(1).PadRight(2, '0').Substring(0, 2),out d);
                     r = "0" + d.ToString("00");
                 } else r = "0";
             } else {    //no dec
-                r = "0";
+                int.TryParse(v, out a);
+                r = a.ToString() + "00";
             }
             return r;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Threading;
+using System.Threading.Tasks;
 using System.IO;
 using System.Diagnostics;
 
@@ -55,6 +56,7 @@ namespace TalroLor {
         public static string RunCmd (string cmdLine, string cmdParms, bool hide, int timeOutMSec,
             bool noMsgOnTimeout, bool nologparm, int maxRetries) {
             string ret = "";
+            Process process = null;
             try {
                 string tfn = cmdLine;
                 string parms = cmdParms;
@@ -63,7 +65,8 @@ namespace TalroLor {
                 maxRetries++;
 
                 for (int tries = 0; tries < maxRetries; tries++) {
-                    Process process = new Process();
+                    if (process != null) process.Dispose();
+                    process = new Process();
                     process.StartInfo.FileName = tfn;
                     process.StartInfo.Arguments = parms;
                     if (!nologparm) MyMessages.LogMsg("RUN:" + cmdLine + ":" + cmdParms);
@@ -86,6 +89,13 @@ namespace TalroLor {
                     // The wait cursor is only shown for long or unbounded timeouts.
                     if (timeOutMSec < 0 || timeOutMSec > 5000) Cursor.Current = Cursors.WaitCursor;
                     process.Start();
+                    // Both pipes are drained while the program runs, so one that writes more than a
+                    // pipe holds is not blocked until the timeout.
+                    Task<string> outText = null, errText = null;
+                    if (hide && !noRedirect) {
+                        outText = process.StandardOutput.ReadToEndAsync();
+                        errText = process.StandardError.ReadToEndAsync();
+                    }
                     if (timeOutMSec < 0 || timeOutMSec > 5000) Cursor.Current = Cursors.Default;
                     if (timeOutMSec < 0) process.WaitForExit();
                     else process.WaitForExit(timeOutMSec);
@@ -93,10 +103,8 @@ namespace TalroLor {
                     if (hide) {
                         if (process.HasExited) {
                             ret = null;
-                            // Output is read only after exit, so a program that fills the redirect
-                            // pipe can block and hit the timeout.
-                            if (!noRedirect) ret = process.StandardOutput.ReadToEnd();
-                            if(!noRedirect) RunCmdError = process.StandardError.ReadToEnd();
+                            if (!noRedirect) ret = outText.Result;
+                            if(!noRedirect) RunCmdError = errText.Result;
                             RunCmdExitCode = process.ExitCode;
                             break;
                         } else {
@@ -144,6 +152,7 @@ namespace TalroLor {
                     MyMessages.ErrMsg("RunCmd:Crashed:" + ex.Message);
                     MyMessages.LogMsg("Crashed:" + cmdLine);
             } finally {
+                if (process != null) process.Dispose();
                 noRedirect = false;
                 useShell = false;
             }

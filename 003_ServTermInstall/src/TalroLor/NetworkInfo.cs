@@ -210,9 +210,9 @@ namespace TalroLor
             try
             {
                 JoinOptions joinFunc = new JoinOptions();
-                // Option 0 means no flags are set: no NETSETUP_JOIN_DOMAIN, so the call performs a
-                // workgroup join using domain as the workgroup name.
-                joinFunc = 0;  // https://msdn.microsoft.com/en-us/library/windows/desktop/aa370431(v=vs.85).aspx
+                // NETSETUP_JOIN_DOMAIN makes it a domain join; without it the call joins a
+                // workgroup named after the domain.
+                joinFunc = JoinOptions.NETSETUP_JOIN_DOMAIN;  // https://msdn.microsoft.com/en-us/library/windows/desktop/aa370431(v=vs.85).aspx
                 int ret = NetJoinDomain(server, domain, OU, account, password, joinFunc); 
                 netStatus = ret;
             }

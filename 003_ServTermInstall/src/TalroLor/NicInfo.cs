@@ -136,10 +136,10 @@ namespace TalroLor
 					Console.WriteLine("MACAddresses:"+theInfo[n].MACAddress);
 					Console.Write("IP:");
 					// Each address prints as address,subnet,gateway, with no separator between
-					// successive entries.
+					// successive entries; an address past the last gateway prints an empty one.
 					for( int m=0, mm=theInfo[n].ipAddresses.GetLength(0); m<mm; m++)
 					{
-						Console.Write("{0},{1},{2}", theInfo[n].ipAddresses[m],theInfo[n].subNets[m],theInfo[n].gateWays[m]);
+						Console.Write("{0},{1},{2}", theInfo[n].ipAddresses[m],theInfo[n].subNets[m],m < theInfo[n].gateWays.Length ? theInfo[n].gateWays[m] : "");
 					}
 					Console.WriteLine();
 				} // for
@@ -176,8 +176,8 @@ namespace TalroLor
 					}
 				}
 
-				// Every IP-enabled adapter gets the same address, mask and gateway, because no
-				// adapter is filtered out.
+				// Only the first IP-enabled adapter gets the address, mask and gateway; giving
+				// them to every adapter would make the addresses conflict.
 				foreach( ManagementObject objMO in objMOC)
 				{
 					if( !(bool)objMO ["IPEnabled"]) continue;
@@ -205,6 +205,7 @@ namespace TalroLor
 
 					MyMessages.LogMsg(
                         string.Format( "Updated IPAddress, SubnetMask and Default Gateway! ({0},{1},{2})",IPAddress, SubnetMask, Gateway));
+					break;
 				} // foreach
 			} // try
 			catch( Exception oops)
@@ -224,10 +225,10 @@ namespace TalroLor
 			// WMI query
 			ManagementObjectSearcher query = new ManagementObjectSearcher(
 				"root\\CIMV2",
-				"SELECT * FROM Win32_NetworkAdapterConfiguration");
+				"SELECT * FROM Win32_NetworkAdapterConfiguration WHERE IPEnabled = 'TRUE'");
 
-			// Every configuration is visited, IP-enabled or not, and the result is true if any one
-			// of them reports DHCPEnabled. There is no try block, so WMI errors reach the caller.
+			// Only IP-enabled configurations are visited, and the result is true if any one of
+			// them reports DHCPEnabled. There is no try block, so WMI errors reach the caller.
 			foreach (ManagementObject queryObj in query.Get())
 			{
 				foreach( PropertyData p in queryObj.Properties)
@@ -344,9 +345,9 @@ namespace TalroLor
 				try
 				{
                     var mac = (string) mo["MACAddress"];
-					// An adapter whose MACAddress is null or empty also counts as a match and gets
-					// the address too. Otherwise the comparison is exact and case-sensitive.
-					if( mac == null || mac == "" || string.Compare(mac,macID ) == 0)
+					// The comparison is exact and case-sensitive; an adapter without a MACAddress
+					// never matches.
+					if( string.Compare(mac,macID ) == 0)
                     {
 						ManagementBaseObject mboMethodParams = null;
 						ManagementBaseObject mboutPara = null;

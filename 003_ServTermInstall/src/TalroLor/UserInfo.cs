@@ -107,9 +107,9 @@ namespace TalroLor
                 DirectoryEntries WinNTDE2 = WinNTDE1.Children;
                 foreach (DirectoryEntry deChild in WinNTDE2)
                 {
-                    // The first child whose name matches is removed, whatever its schema class, so
-                    // a local group with this name would be deleted too.
-                    if (deChild.Name.Equals(userDn, StringComparison.CurrentCultureIgnoreCase))
+                    // Only a user account is removed, not a group or service of the same name.
+                    if (deChild.Name.Equals(userDn, StringComparison.CurrentCultureIgnoreCase)
+                        && deChild.SchemaClassName.Equals("User", StringComparison.OrdinalIgnoreCase))
                     {
                         // The loop stops right after Remove because the collection must not be
                         // walked further once it has changed.

@@ -45,7 +45,7 @@ namespace TalroLor {
                     // Files of 2 GB or more overflow this cast.
                     int fileLengthl = (int) fileInfo.Length;
                     byte[] fBytes = new Byte[fileLengthl];
-                    FileStream fileStream = new FileStream(filename, FileMode.Open);
+                    FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read);
                     BinaryReader binReader = new BinaryReader(fileStream);
                     binReader.Read(fBytes, 0, fileLengthl);
                     fileStream.Close();
@@ -59,13 +59,13 @@ namespace TalroLor {
                         // The resize is immediately replaced by GetBytes. What matters is that
                         // fileLengthl now matches the decrypted text.
                         Array.Resize(ref fBytes, fileLengthl);
-                        fBytes = Encoding.ASCII.GetBytes(line);
+                        fBytes = Encoding.GetEncoding("iso-8859-1").GetBytes(line);
                     }
                     StringBuilder sb = new StringBuilder(300);
                     sb.Length = 0;
                     for (int i = 0; i < fileLengthl; i++) {
-                        // Each byte is cast straight to char, so only single-byte text
-                        // round-trips.
+                        // Each byte is cast straight to char (Latin-1), and WriteIni writes the
+                        // chars back as Latin-1, so every byte round-trips.
                         char c = (char) fBytes[i];
                         if (c == '\r')  continue;
                         // The last byte ends a line even without a newline, so a file that lacks a
@@ -89,7 +89,7 @@ namespace TalroLor {
         /// </summary>
         public bool WriteIni ( string fname, bool encrypt)  {
             bool ret = false;
-            FileStream fileStream;
+            FileStream fileStream = null;
             BinaryWriter binWriter;
             int i;
             int l = 0;
@@ -105,18 +105,17 @@ namespace TalroLor {
             string data = sb.ToString();
             string tname = fname;
             int xp = tname.LastIndexOf('.');   //create a temp name
-            // A name with no extension keeps tname equal to fname, and the temp file then
-            // overwrites the target directly.
+            // A name with no extension gets ".$$$" appended, so the temp file is never the target.
             if (xp > 0) {
                 tname = tname.Substring(0, xp) + ".$$$";
-            }
+            } else tname += ".$$$";
             byte[] bytes = null;
             if (encrypt) {
                 data = xSimple3Des.SimpleTripleDesEncrypt(data);
                 bytes = System.Text.Encoding.ASCII.GetBytes(data);
             }
             else {
-                bytes = System.Text.Encoding.ASCII.GetBytes(data);
+                bytes = System.Text.Encoding.GetEncoding("iso-8859-1").GetBytes(data);
             }
             try {
                 fileStream = new FileStream(tname, FileMode.Create);
@@ -128,6 +127,8 @@ namespace TalroLor {
                 ret = true;
             } catch (Exception ex) {
                 logger.Error(ex.Message);
+            } finally {
+                if (fileStream != null) fileStream.Close();
             }
             return ret;
         }
