@@ -330,7 +330,7 @@ namespace ServTermInstall
 
                     }
                 
-                    ret = 0;
+                    if (File.Exists(destname)) ret = 0;   // the completion handler deletes a failed download
                 }
                 catch (Exception ex)
                 {
@@ -668,6 +668,7 @@ namespace ServTermInstall
                             list.Add(l);
                             logger.Debug(l);
                         }
+                        tr.Close();
 
                         IList<string> sublist = new List<string>();
                         if (list.Count < 1)

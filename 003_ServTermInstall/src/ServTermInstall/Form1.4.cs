@@ -111,6 +111,7 @@ namespace ServTermInstall
                 {
                     ListLogMsg("Must define store locations first.");
                 }
+                showDialogue.Dispose();
             }
             catch (Exception e)
             {

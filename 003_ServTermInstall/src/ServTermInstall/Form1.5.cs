@@ -550,7 +550,7 @@ namespace ServTermInstall
                      else _ti = cmbRestType.SelectedIndex;
                      iniFile.IniWriteValue("SETUP", "TEMPLATE", _ti.ToString());
 
-                     string _ts = cmbRestType2.Items[_ti].ToString();
+                     string _ts = _ti > -1 ? cmbRestType2.Items[_ti].ToString() : "";
                      iniFile.IniWriteValue("SETUP", "TEMPLATE_NAME", _ts);
                      iniFile.WriteIni(iniFname, true);
                      logger.Debug("Selected Template:" + _ti + ":" + _ts);
@@ -605,7 +605,7 @@ namespace ServTermInstall
                 if (isTestDllMode)
                 {
                 }
-                if (setupFailed)
+                else if (setupFailed)
                 {
                 }
                 else if (!TalroLor.ComputerInfo.CheckIfShared(newShareName))
@@ -951,7 +951,7 @@ namespace ServTermInstall
                         else
                             setupFailed = true;
                     }
-                    string template_name = templateNamesOrig[_templateSelected];
+                    string template_name = setupFailed ? "" : templateNamesOrig[_templateSelected];
 
                     // download the db template
                     int ret = -1;
@@ -1102,7 +1102,7 @@ namespace ServTermInstall
                     total = employeeZips.GetLength(0);
                     for (i = 0; i < total; i++)
                     {
-                        setupFailed = !employeeZips[i].downLoad();
+                        if (!employeeZips[i].downLoad()) setupFailed = true;
                         if (setupFailed)
                         {
                             break;

@@ -339,7 +339,7 @@ namespace ServTermInstall
 				  int ret3;
 				  int responseCode3;						  
 				  ret3 = alta.Reinstall(Altadll.serverIdType, Altadll.serverSID, out responseCode3, out resp);
-				  logger.Debug("  =" + ret + ":" + responseCode3 + ":" + resp);
+				  logger.Debug("  =" + ret3 + ":" + responseCode3 + ":" + resp);
 				  if (ret3 != 0)
 				  {
 					logger.Debug("Server reinstall FAILED");
@@ -361,6 +361,7 @@ namespace ServTermInstall
 					  logger.Debug("Will retry reinstall w/ another location");
 					  reenter = true;
 					  doReinstall = false;
+					  setupFailed = false;
 					  continue;       // retry with another location
 					}
 				  }
@@ -379,7 +380,7 @@ namespace ServTermInstall
 				  istep = 560;
 				  logger.Debug("INSTALL:" + mAltaId + ":***:" + mLocnStr);
 				  ret4 = alta.Install(mAltaId, mAltaKey, idType4, mLocnStr, out responseCode4, out resp, out xserno);
-				  logger.Debug("  =" + ret + ":" + responseCode4 + ":" + resp +":"+xserno);
+				  logger.Debug("  =" + ret4 + ":" + responseCode4 + ":" + resp +":"+xserno);
 				  if (ret4 == 0)
 				  {
 					istep = 600;								  

@@ -103,17 +103,12 @@ namespace ServTermInstall
         }
 
         /// <summary>
-        /// SetSectionKeyValue neither adds a section nor a key to the last section, so those are
-        /// appended here.
+        /// SetSectionKeyValue adds no section, so a missing one is appended here with its key.
         /// </summary>
         private static void PutIniValue(TalroLor.GenericIni ini, string section, string key, string val)
         {
             if (ini.SetSectionKeyValue(section, null, key, val)) return;
-            string header = "[" + section + "]";
-            bool found = false;
-            foreach (string l in ini.list)
-                if (l.Trim().Equals(header, StringComparison.OrdinalIgnoreCase)) found = true;
-            if (!found) ini.list.Add(header);
+            ini.list.Add("[" + section + "]");
             ini.list.Add(key + "=" + val);
         }
         private void Form1_Load(object sender, EventArgs e)
@@ -215,11 +210,11 @@ namespace ServTermInstall
                     }
                 }
             }
-            // This runs whether or not SETUP/RESULT is true and sets the template index without
-            // the range check above, so an out-of-range stored number makes SelectedIndex throw.
+            // This runs whether or not SETUP/RESULT is true; a stored number out of the list's range
+            // is ignored.
             string s = iniFile.IniReadValue("SETUP", "TEMPLATE");
             int no;
-            if (int.TryParse(s, out no))
+            if (int.TryParse(s, out no) && no > -1 && no < cmbRestType2.Items.Count)
             {
                 cmbRestType.SelectedIndex = cmbRestType2.SelectedIndex = no;
             }
@@ -250,10 +245,9 @@ namespace ServTermInstall
             origIPAddresses = TalroLor.NetworkInfo.GetLocalIpAddresses();
             int ixIpAddr, maxIpAddresses;
             maxIpAddresses = origIPAddresses.GetLength(0);
-            // The address boxes and origIpAddress are only filled when more than one address is
-            // found; with one or none they keep their designer values and origIpAddress is not set
-            // by this block.
-            if (maxIpAddresses > 1)
+            // The address boxes and origIpAddress are filled when an address is found; with none
+            // they keep their designer values and origIpAddress is not set by this block.
+            if (maxIpAddresses > 0)
             {
                 // If the ip addresses are garbage, favor the valid one
                 for (ixIpAddr = 0; ixIpAddr < maxIpAddresses; ixIpAddr++)
@@ -283,8 +277,6 @@ namespace ServTermInstall
                 if (ixIpAddr >= maxIpAddresses) ixIpAddr = 0;
 
                 tbIPAddress2.Text = tbIPAddress.Text = origIpAddress = origIPAddresses[ixIpAddr];
-                // The outer test already requires more than one address, so this message is always
-                // set whenever this block runs.
                 if (maxIpAddresses > 1) lbMultiIP.Text = "Multiple IP Addresses detected!";
             }
             else lbMultiIP.Text = "";
@@ -618,8 +610,6 @@ namespace ServTermInstall
                 if (fnam != null)
                 {
                     int ix = 0;
-                    // The reader is not closed here, so the file stays open until the reader is
-                    // collected.
                     TextReader tr = new StreamReader(fnam);
                     while (true)
                     {
@@ -630,6 +620,7 @@ namespace ServTermInstall
                         templateArray.Add(nam);
                         logger.Debug("Adding to schema:" + nam);
                     }
+                    tr.Close();
                     if (ix > 0)
                     {
                         cmbRestType.Items.Clear();
@@ -826,10 +817,7 @@ namespace ServTermInstall
 
         private void cbManualPkgInst_CheckedChanged(object sender, EventArgs e)
         {
-            // This flips the stored setting instead of copying the check state, so it stays
-            // correct only while each change event matches one toggle; setting the box in
-            // Form1_Load also fires this.
-            instance.UseMsiExec = !instance.UseMsiExec;
+            instance.UseMsiExec = !cbManualPkgInst.Checked;
             if (instance.UseMsiExec) lbNoChangeInstallPath.Visible = false;
             else lbNoChangeInstallPath.Visible = true;
         }

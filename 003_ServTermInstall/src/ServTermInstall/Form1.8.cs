@@ -134,10 +134,11 @@ namespace ServTermInstall
                 sb.Append("\"");
 
                 string dataPath = Path.Combine(Form1.appRootDir, "temp");
-                sb.Append(" -o ");
+                sb.Append(" -o \"");
                 sb.Append(Path.Combine(dataPath, "out.$"));
-                sb.Append(" -L ");
+                sb.Append("\" -L \"");
                 sb.Append(Path.Combine(dataPath, "err.$"));
+                sb.Append("\"");
 
                 if (!string.IsNullOrEmpty(dbname))
                 {
@@ -288,6 +289,7 @@ namespace ServTermInstall
                 if (!CheckPGSqlRootPass(rootpass))
                 {
                     rootpass = defaPostgresRootPass;
+                    mMySqlPassword = rootpass;
                     logger.Debug("*** (1) !");
                 }
                 buf = RunPGSqlCmd(mysqlExePath, szRootUser, rootpass, sres, null);
@@ -650,8 +652,8 @@ namespace ServTermInstall
 
             if (e.Index == tabControl.SelectedIndex)
             {
-                tFont = new Font(e.Font, FontStyle.Italic);
-                tFont = new Font(tFont, FontStyle.Bold);
+                using (Font italic = new Font(e.Font, FontStyle.Italic))
+                    tFont = new Font(italic, FontStyle.Bold);
             }
             else
             {
@@ -666,6 +668,7 @@ namespace ServTermInstall
                 tFont.Dispose();
                 drawFormat.Dispose();
                 bckgrd.Dispose();
+                frgrd.Dispose();
             }
             else
             {

@@ -362,6 +362,7 @@ namespace ServTermInstall
                             {
                                 MyMessages.ErrMsg("Cannot connect to T1");
                                 MyMessages.LogMsg("Error map to T1(A)" + ee.Message);
+                                setupFailed = true;
                             }
                             if (rc == 1 || rc == 3) DisconnectFromT1(Paths.AppFolderShareName);
                         }
@@ -372,7 +373,7 @@ namespace ServTermInstall
                     }
 
                     where = 230;
-                    if (copySetup  && !setupFailed)
+                    if ((copySetup || copyClientExe) && !setupFailed)
                     {
                         checkFileInfo = new FileInfo(unzipDir + "/Setup.exe");
                         FileInfo srcFileInfo = new FileInfo(unzipDir + "/BralaVelSetup.msi");
@@ -398,10 +399,10 @@ namespace ServTermInstall
                             fz.CreateEmptyDirectories = true;
                             fz.RestoreDateTimeOnExtract = true;
                             StatusMsg("Extracting ...");
-                            fz.ExtractZip(localPath, unzipDir, fileFilter);
+                            if (copySetup) fz.ExtractZip(localPath, unzipDir, fileFilter);
                             checkFileInfo.Refresh();
                             srcFileInfo.Refresh();
-                            fz.ExtractZip(localClientZipPath, dest, fileFilter);
+                            if (copyClientExe) fz.ExtractZip(localClientZipPath, dest, fileFilter);
                             StatusMsg("");
                         }
                             if (checkFileInfo.Exists && srcFileInfo.Exists && !bralaVelMsiInfo.Exists)

@@ -37,8 +37,8 @@ namespace ServTermInstall
                     int ix = orgLogon.LastIndexOf('\\');
                     int ix2 = logon.LastIndexOf('\\');
 
-                    string shortorglogon = ix > 0 ? orgLogon.Substring(ix).ToLower() : orgLogon;
-                    string shortlogon = ix2 > 0 ? logon.Substring(ix2).ToLower() : logon;
+                    string shortorglogon = ix > 0 ? orgLogon.Substring(ix + 1).ToLower() : orgLogon.ToLower();
+                    string shortlogon = ix2 > 0 ? logon.Substring(ix2 + 1).ToLower() : logon.ToLower();
 
                     if (String.Compare(shortorglogon, shortlogon) == 0)
                         sameuser = true;
@@ -510,6 +510,7 @@ namespace ServTermInstall
                         else
                         {
                             pgexist = 1;
+                            rootpass = defPostgresRootPass;
                             freeTermNum = MAX_FREE_TERMNUM;     // skip database creation & connector config
                             logger.Debug(" -- default postgres password is ok");
                         }
