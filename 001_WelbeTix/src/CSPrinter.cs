@@ -109,7 +109,7 @@ namespace WelbeTix
 			}
 			else if (t is string)
 			{
-				this.debug("\""+((string)t).Replace("\\","\\\\").Replace("\"","\\\"")+"\"");
+				this.debug(quote((string)t));
 			}
 			else if (t is DateTime)
 			{
@@ -154,12 +154,20 @@ namespace WelbeTix
 				object key=eKeys.Current;
 				printTab(tab);
 				// Keys are always quoted, so integer keys are read back as strings.
-				debug("\""+key.ToString().Replace("\\","\\\\").Replace("\"","\\\"")+"\" = ");
+				debug(quote(key.ToString())+" = ");
 				this.printObject(t[key],tab);
 				this.debugln(";");
 			}
 		}
 
+
+		/// <summary>
+		/// Quotes a string the way the parser reads it back: backslashes and quotes escaped.
+		/// </summary>
+		private static string quote(string t)
+		{
+			return "\""+t.Replace("\\","\\\\").Replace("\"","\\\"")+"\"";
+		}
 
 		private void debugln(string t)
 		{

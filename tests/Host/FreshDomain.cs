@@ -32,6 +32,12 @@ public class FreshDomain : MarshalByRefObject
 		return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
 	}
 
+	// A field as the Load sets it; form is null for a static one.
+	public static void SetField(Form1 form, string name, object value)
+	{
+		typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).SetValue(form, value);
+	}
+
 	public string HardwareId()
 	{
 		return new Billing().GetHID();

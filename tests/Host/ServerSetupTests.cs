@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using IxraNor;
 using ServTermInstall;
@@ -10,29 +9,19 @@ using Xunit;
 // setting that the page's manual-install box stands for.
 public class ServerSetupTests
 {
-	private static void Set(Form1 form, string name, object value)
-	{
-		typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).SetValue(form, value);
-	}
-
-	private static string Psql(string sql, string db)
-	{
-		return Form1.RunPGSqlCmd("/usr/bin/psql", "postgres", "pgadmin00", sql, db);
-	}
-
 	[Fact]
 	public void SetupThatFellBackToTheDefaultRootPasswordKeepsUsingIt()
 	{
 		using (new StandIns())
 		{
 			RegAccess.PutTermData("1", "id9", new BralaVel.SoftwareTag("id9,man=1,res=200,chk=1700000000,tag=HULA1234567890,hid=AB-CD").SpliceIniData());
-			Psql("drop database if exists posdb", "");
-			Psql("drop user if exists posdb", "");
-			Psql("create database posdb", "");
-			Psql("create table t2_num_seq (id int)", "posdb");
+			UninstallTests.Psql("drop database if exists posdb", "");
+			UninstallTests.Psql("drop user if exists posdb", "");
+			UninstallTests.Psql("create database posdb", "");
+			UninstallTests.Psql("create table t2_num_seq (id int)", "posdb");
 			Form1 form = new Form1();
-			Set(form, "mysqlExePath", "/usr/bin/psql");
-			Set(form, "mMySqlPassword", "stored");
+			FreshDomain.SetField(form, "mysqlExePath", "/usr/bin/psql");
+			FreshDomain.SetField(form, "mMySqlPassword", "stored");
 			Assert.True(form.DoSqlSetup());
 			Assert.Equal("pgadmin00", form.GetMySqlPass());
 		}
@@ -45,7 +34,7 @@ public class ServerSetupTests
 		{
 			string root = Path.Combine(s.Dir, "Hula POS") + "/";
 			Directory.CreateDirectory(root + "temp");
-			Set(null, "appRootDir", root);
+			FreshDomain.SetField(null, "appRootDir", root);
 			File.WriteAllText(root + "q.sql", "select 42 as answer;");
 			Form1.RunPGSqlCmdFile("/usr/bin/psql", "postgres", "pgadmin00", root + "q.sql", "postgres");
 			Assert.Contains("42", File.ReadAllText(Path.Combine(root + "temp", "out.$")));
@@ -57,7 +46,7 @@ public class ServerSetupTests
 	{
 		ServerSetup setup = (ServerSetup)System.Activator.CreateInstance(typeof(ServerSetup), true);
 		Form1 form = new Form1();
-		Set(form, "instance", setup);
+		FreshDomain.SetField(form, "instance", setup);
 		setup.UseMsiExec = false;
 		FreshDomain.Field<CheckBox>(form, "cbManualPkgInst").Checked = !setup.UseMsiExec;
 		Assert.False(setup.UseMsiExec);

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using ServTermInstall;
 using TalroLor;
@@ -11,7 +10,7 @@ using Xunit;
 // database and user made here as an installation leaves them.
 public class UninstallTests
 {
-	private static string Psql(string sql, string db)
+	internal static string Psql(string sql, string db)
 	{
 		return Form1.RunPGSqlCmd("/usr/bin/psql", "postgres", "pgadmin00", sql, db);
 	}
@@ -32,7 +31,7 @@ public class UninstallTests
 		{
 			// the application root as the Load sets it
 			string appRootDir = Path.Combine(s.Dir, "HulaPOS") + "/";
-			typeof(Form1).GetField("appRootDir", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, appRootDir);
+			FreshDomain.SetField(null, "appRootDir", appRootDir);
 			Assert.Equal(3, DoAPIUninstall("3"));
 
 			Directory.CreateDirectory(appRootDir + "install");
