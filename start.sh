@@ -34,7 +34,7 @@ wait_port() {
 # The run folder: the program with its config file, and what the code's "C:\..." names stand for
 # (they are relative file names in the working folder).
 mkdir -p "$run/HulaPOS" "$run/HulaData" "$run/home"
-cp -r 003_ServTermInstall/bin/Debug/net48/. "$run/"
+cp -r ServTermInstall/bin/Debug/net48/. "$run/"
 echo "$run/HulaPOS" > "$run/C:\\HULAROOT.ini"
 echo "$run/HulaData" > "$run/C:\\HULADATA.ini"
 setup_ini="$run/HulaPOS/Install\\Setup.ini"   # Path.Combine(AppRootDir, "Install\\Setup.ini")
