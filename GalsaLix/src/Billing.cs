@@ -496,7 +496,7 @@ namespace GalsaLix
 		//=======================================
 		public void turnOnDebug()
 		{
-			DebugMode = (true);
+			DebugMode = true;
 		}
 		/// ==============================================
 		///	 <summary>		turn debug output off
@@ -504,7 +504,7 @@ namespace GalsaLix
 		//=======================================
 		public void turnOffDebug()
 		{
-			DebugMode = (false);
+			DebugMode = false;
 		}
 		/// ==============================================
 		///	 <summary>		debug output
