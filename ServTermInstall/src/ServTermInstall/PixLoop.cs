@@ -25,10 +25,10 @@ namespace ServTermInstall
         {
             try
             {
-                ServerSetup x = ServerSetup.getInstance();
-                for (int i = 0; ; i = (i + 1) % x.picCnt)
+                ServerSetup serverSetup = ServerSetup.getInstance();
+                for (int i = 0; ; i = (i + 1) % serverSetup.picCnt)
                 {
-                    string fname = Path.Combine(Form1.imageDestDir, x.PicNames[i]);
+                    string fname = Path.Combine(Form1.imageDestDir, serverSetup.PicNames[i]);
                     if (File.Exists(fname))
                     {
                         Image img = Image.FromFile(fname);

@@ -61,21 +61,21 @@ namespace TalroLor
 			// previous adapter's values.
 			Reset();
 			if( !(bool)objMO["ipEnabled"]) return false;
-			var foo = objMO["IPAddress"];
+			var propValue = objMO["IPAddress"];
 			// When IPAddress is null the method returns false, and the fields stay as Reset left
 			// them.
-			if( foo == null) return false;
+			if( propValue == null) return false;
 
-			ipAddresses = (string[])foo;
+			ipAddresses = (string[])propValue;
 			caption = objMO["Caption"].ToString();
             serviceName = objMO["ServiceName"].ToString();
 		    MACAddress = objMO["MACAddress"].ToString();
 
 			subNets = (string[]) objMO["IPSubnet"];
-			foo = objMO["DefaultIPGateway"];
+			propValue = objMO["DefaultIPGateway"];
 			// With no default gateway, gateWays keeps the one-element empty array from Reset, so
 			// its length can differ from ipAddresses.
-			if( foo != null)		gateWays = (string[])foo;
+			if( propValue != null)		gateWays = (string[])propValue;
 
 			res = true;
 			return res;
