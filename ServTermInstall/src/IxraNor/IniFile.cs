@@ -29,7 +29,7 @@ namespace IxraNor
 			// The buffer holds 255 characters and the same size is passed to the call, so longer
 			// values come back truncated; a missing key yields the empty default.
 			StringBuilder temp = new StringBuilder(255);
-			int i = GetPrivateProfileString(Section,Key,"", temp, 255, this.path);
+			GetPrivateProfileString(Section,Key,"", temp, 255, this.path);
             return temp.ToString();
 					
 		}

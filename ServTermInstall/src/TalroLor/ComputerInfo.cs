@@ -153,7 +153,7 @@ namespace TalroLor
 	                mInParams["Description"] = desc;
 	                // Type 0 asks Win32_Share.Create for a disk share rather than a printer or
 	                // device share.
-	                mInParams["Type"] = (int) 0;  /* Disk Drive */
+	                mInParams["Type"] = 0;  /* Disk Drive */
 
                     ManagementBaseObject mOutPars = w32Share.InvokeMethod(methodName, mInParams, null);
                     // The cast expects ReturnValue boxed as uint; any other type throws and lands

@@ -213,8 +213,7 @@ namespace TalroLor
                 // NETSETUP_JOIN_DOMAIN makes it a domain join; without it the call joins a
                 // workgroup named after the domain.
                 joinFunc = JoinOptions.NETSETUP_JOIN_DOMAIN;  // https://msdn.microsoft.com/en-us/library/windows/desktop/aa370431(v=vs.85).aspx
-                int ret = NetJoinDomain(server, domain, OU, account, password, joinFunc); 
-                netStatus = ret;
+                netStatus = NetJoinDomain(server, domain, OU, account, password, joinFunc);
             }
             catch (Exception ex)
             {

@@ -166,7 +166,7 @@ namespace TalroLor
 
                 // Add only stages the account; nothing exists on the machine until CommitChanges
                 // succeeds.
-                DirectoryEntry newUser = WinNTDE2.Add((string)userName, "user");
+                DirectoryEntry newUser = WinNTDE2.Add(userName, "user");
                 newUser.Invoke("SetPassword", new object[] { userPassword });
                 newUser.Invoke("Put", new object[] { "Description", "Hula POS User" });
                 // 65536 is the ADS_UF_DONT_EXPIRE_PASSWD flag; Put replaces all user flags with
