@@ -445,8 +445,8 @@ namespace IxraNor
             }
             if(i+keyLen > lineLen) return ret;
             
-            // The key test is a prefix match, so a key "Port" also matches a line "Port2=" only if
-            // '=' follows once blanks are skipped.
+            // The key is compared as a prefix, so "Port" fits the start of "Port2="; such a line is
+            // still no match, because only blanks may come between the key and '='.
             if(line.Substring(i,keyLen).ToUpper() == ukey) {
                 i += keyLen;
                 for(;i<lineLen;i++) {
