@@ -138,7 +138,7 @@ namespace ServTermInstall
                 FileInfo[] fList = dir1.GetFiles();
                 iCnt = fList.GetLength(0);
                 int iRslt = 0;
-                bool asyncError = false;
+                bool copyErr = false;
 
                 // Created only after the subfolders are done. A source folder that has only
                 // subfolders still gets its local folder from the recursive calls.
@@ -153,9 +153,9 @@ namespace ServTermInstall
                 {
                     int lenx = localPath.Length;
                     String msg1;
-                    int q = 30;
-                    if (lenx > q)
-                        msg1 = localPath.Substring(0, q) + "...";
+                    int maxShown = 30;
+                    if (lenx > maxShown)
+                        msg1 = localPath.Substring(0, maxShown) + "...";
                     else
                         msg1 = localPath;
 
@@ -175,12 +175,12 @@ namespace ServTermInstall
                     // place.
                     if (CopyByFile(fullPath, localFile) < 0)
                     {
-                        asyncError = true;
+                        copyErr = true;
                         break;
                     }
                     iRslt += 1;
                 }
-                if (!asyncError)
+                if (!copyErr)
                     rtn = iRslt;
             }
             catch (Exception err)
@@ -235,7 +235,7 @@ namespace ServTermInstall
                 }
                 if (rslt == 1 || rslt == 3)
                 {
-                    // step 3: disconnect host
+                    // disconnect host
                     mapParm = "use " + shareFromHost + " /D";
                     MyProcesses.RunCmd(mapCmd, mapParm, true, 8500, true);
                 }
@@ -653,8 +653,8 @@ namespace ServTermInstall
         private String QuickRun(String cmd, String parm)
         {
             String rslt;
-            const int sec = 5500;
-            rslt = TalroLor.MyProcesses.RunCmd(cmd, parm, true, sec, true, 
+            const int timeoutMs = 5500;
+            rslt = TalroLor.MyProcesses.RunCmd(cmd, parm, true, timeoutMs, true, 
                 true, 0);
             return rslt;
         }
@@ -973,7 +973,7 @@ namespace ServTermInstall
             // first and the default second. Output without "count" means a failed login or a
             // missing database.
             String q1 = RunPGSqlCmd(pgSqlExePath, szRootUser, userPass, sql, szPOSDBName);
-            bool copyRslt = true;
+            bool passWorks = true;
             if (q1.Length < 1 || q1.IndexOf("count") < 0)
             {
                 logger.Debug("Generated password no longer applicable");
@@ -981,13 +981,13 @@ namespace ServTermInstall
                 q1 = RunPGSqlCmd(pgSqlExePath, szRootUser, userPass, sql, szPOSDBName);
                 if (q1.Length < 1 || q1.IndexOf("count") < 0)
                 {
-                    copyRslt = false;
+                    passWorks = false;
                     logger.Debug("Default password not working");
                     logger.Debug("Database no longer exists or invalid password");
                 }
             }
             // If neither password works, nothing is dropped and the method ends quietly.
-            if (copyRslt)
+            if (passWorks)
             {
                 StatusMsg("Removing database...(this may take a while)");
                 WaitLoop(2);
