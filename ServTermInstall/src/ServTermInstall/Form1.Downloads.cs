@@ -34,8 +34,8 @@ namespace ServTermInstall
         protected string shareName = "HulaPOS$";
 
         private bool testUninstallOnly = false;
-        private bool quTrace = true;                // trace data sent to sql
-        private bool drdTrace = true;               // trace data selected from sql    
+        private bool quTrace = true;                // trace the steps of QuickUninstall
+        private bool drdTrace = true;               // trace the files DelRd deletes
 
         private string postgresInstallPath = @"C:\PGSQL";
         private string psqlServiceName = @"postgresql-9.1";
@@ -619,13 +619,13 @@ namespace ServTermInstall
 
         private bool DownloadImages()
         {
-            bool haveZero = false;
-            int nZero = 0;
+            bool imagesOk = false;
+            int nFailed = 0;
 
             try
             {
-                ServerSetup x = ServerSetup.getInstance();
-                if (x.picCnt > 0)
+                ServerSetup setupInst = ServerSetup.getInstance();
+                if (setupInst.picCnt > 0)
                     return true;
 
 
@@ -697,7 +697,7 @@ namespace ServTermInstall
 
 
                             imageDestDir = destDir;
-                            x.PicNames = new string[sublist.Count];
+                            setupInst.PicNames = new string[sublist.Count];
                             // download all in list
                             foreach (string ss in sublist)
                             {
@@ -708,7 +708,7 @@ namespace ServTermInstall
                                 if (!IsPathInsideFolder(destDir, dtemp))
                                 {
                                     logger.Debug("Image name outside image folder:" + sf);
-                                    nZero++;
+                                    nFailed++;
                                     continue;
                                 }
 
@@ -716,37 +716,35 @@ namespace ServTermInstall
                                 bool iserr = false;
                                 if (!ft.Exists)
                                 {
-                                    string sty = "";
-
-                                    if (DownloadFileAsynch(imgurl, dtemp, sty) < 0)
+                                    if (DownloadFileAsynch(imgurl, dtemp, "") < 0)
                                         iserr = true;
                                 }
                                 if (iserr)
-                                    nZero++;
+                                    nFailed++;
                                 else
                                 {
                                     // add this one
-                                    x.PicNames[x.picCnt] = sf;
-                                    x.picCnt++;
+                                    setupInst.PicNames[setupInst.picCnt] = sf;
+                                    setupInst.picCnt++;
                                 }
                             }
 
                         }
-                        if (nZero < 1)
-                            haveZero = true;
+                        if (nFailed < 1)
+                            imagesOk = true;
 
                     }
 
                 }
 
-                string sfff;
-                if (haveZero)
-                    sfff = "OK";
+                string outcome;
+                if (imagesOk)
+                    outcome = "OK";
                 else
-                    sfff = "FAIL";
-                logger.Debug("Download images:"+ sfff);
+                    outcome = "FAIL";
+                logger.Debug("Download images:"+ outcome);
 
-                if(!haveZero)
+                if(!imagesOk)
                     MessageBox.Show("Cannot download images");
             }
             catch (Exception e)
@@ -755,7 +753,7 @@ namespace ServTermInstall
 
             }
 
-            return haveZero;
+            return imagesOk;
         }
 
         private static bool IsPathInsideFolder(string baseDir, string path)
