@@ -58,23 +58,23 @@ namespace ServTermInstall
                 }
 
 
-                int x___iniCounter = 0;
+                int iniChanges = 0;
                 if (mySqlPassIsFromField())
                 {
                     string _s = GetMySqlPass();
                     if (_s.Length > 0)
                     {
                         iniFile.IniWriteValue("SQL", "PASS", GetMySqlPass());
-                        x___iniCounter++;
+                        iniChanges++;
                     }
 
                 }
                 if (vs.Length > 1)
                 {
                     iniFile.IniWriteValue("POSUSER", "PASS", vs);
-                    x___iniCounter++;
+                    iniChanges++;
                 }
-                if (x___iniCounter > 0)
+                if (iniChanges > 0)
                     iniFile.WriteIni(iniFname, true);
 
 
@@ -92,7 +92,7 @@ namespace ServTermInstall
                 if (isTestDllMode)
                 {
                 }
-                else if ((bool)iniFile.IniReadBool("SETUP", "RESULT"))
+                else if (iniFile.IniReadBool("SETUP", "RESULT"))
                 {
                     FileInfo hulaPosFinfo = new FileInfo(Paths.AppSubdir("HulaPOSServer\\HulaPOSServer.exe"));
                     FileInfo hulaAconnFinfo = new FileInfo(Paths.AppSubdir("connector\\BralaVel.exe"));
@@ -205,7 +205,6 @@ namespace ServTermInstall
                 {
                     LogXstep("*** Check POS authorization",serverInstallStep);
                     StatusMsg("Validating POS");
-                    string ap_reg = appRootDir + "connector/client32.exe";
                     WaitLoop(1000);
                     if (!DoAPIServerTermInstall())
                     {
@@ -245,7 +244,6 @@ namespace ServTermInstall
                     else
                     {
                         sqlExe = mysqlExePath = TalroLor.MyIO.GetPostgresExePath('\0');
-                        sqlExe = mysqlExePath;
 
                         sMySqlPassConfirmed = "reg";
                         tbMySqlPassword2.Text = tbMySqlPassword.Text = trypass = mMySqlPassword;
@@ -568,34 +566,34 @@ namespace ServTermInstall
                 {
                 } else if (!TalroLor.ComputerInfo.CheckIfShared(newShareName))
                 {
-                    int cnst;
-                    string tcp;
-                    cnst = 0;
-                    tcp = Paths.AppRootDir;
+                    int shareRslt;
+                    string sharePath;
+                    shareRslt = 0;
+                    sharePath = Paths.AppRootDir;
                     string newShareDescription = "HulaPOS Share";
 
                     if (isWinXP)
                     {
                         serverInstallStep = 155;
-                        cnst = TalroLor.ComputerInfo.DoXpShare(newShareName, tcp, newShareDescription);
+                        shareRslt = TalroLor.ComputerInfo.DoXpShare(newShareName, sharePath, newShareDescription);
                     }
                     else
                     {
                         serverInstallStep = 175;
-                        cnst = TalroLor.ComputerInfo.DoWin7ShareUsingNet(newShareName, tcp, newShareDescription, uname);
+                        shareRslt = TalroLor.ComputerInfo.DoWin7ShareUsingNet(newShareName, sharePath, newShareDescription, uname);
                     }
 
-                    if (cnst == 2)
-                        StatusMsg(tcp + " directory shared");
-                    else if (cnst == 1)
-                        StatusMsg(tcp + " directory already shared");
+                    if (shareRslt == 2)
+                        StatusMsg(sharePath + " directory shared");
+                    else if (shareRslt == 1)
+                        StatusMsg(sharePath + " directory already shared");
                     else
                     {
                         StatusMsg("Share failed.  Follow instructions to manually share the application folder");
-                        string foo = "Please share the " + tcp + " folder manually as " + newShareName 
+                        string shareMsg = "Please share the " + sharePath + " folder manually as " + newShareName 
                             + " with read/write access";
-                        MessageBox.Show(foo);
-                        logger.Debug(foo + " " + cnst);
+                        MessageBox.Show(shareMsg);
+                        logger.Debug(shareMsg + " " + shareRslt);
                     }
                 }
 
@@ -610,37 +608,37 @@ namespace ServTermInstall
                 }
                 else if (!TalroLor.ComputerInfo.CheckIfShared(newShareName))
                 {
-                    int cnst;
-                    cnst = 0;
-                    string tcp;
-                    tcp = Paths.DataRootDir;
-                    if (!System.IO.Directory.Exists(tcp))
-                        System.IO.Directory.CreateDirectory(tcp);
+                    int shareRslt;
+                    shareRslt = 0;
+                    string sharePath;
+                    sharePath = Paths.DataRootDir;
+                    if (!System.IO.Directory.Exists(sharePath))
+                        System.IO.Directory.CreateDirectory(sharePath);
 
                     string newShareDescription = "HulaPOS Data Share";
 
                     if (isWinXP)
                     {
                         serverInstallStep = 155;
-                        cnst = TalroLor.ComputerInfo.DoXpShare(newShareName, tcp, newShareDescription);
+                        shareRslt = TalroLor.ComputerInfo.DoXpShare(newShareName, sharePath, newShareDescription);
                     }
                     else
                     {
                         serverInstallStep = 175;
-                        cnst = TalroLor.ComputerInfo.DoWin7ShareUsingNet(newShareName, tcp, newShareDescription, uname);
+                        shareRslt = TalroLor.ComputerInfo.DoWin7ShareUsingNet(newShareName, sharePath, newShareDescription, uname);
                     }
 
-                    if (cnst == 2)
-                        StatusMsg(tcp + " directory shared");
-                    else if (cnst == 1)
-                        StatusMsg(tcp + " directory already shared");
+                    if (shareRslt == 2)
+                        StatusMsg(sharePath + " directory shared");
+                    else if (shareRslt == 1)
+                        StatusMsg(sharePath + " directory already shared");
                     else
                     {
                         StatusMsg("Share failed.  Follow instructions to manually share the application folder");
-                        string foo = "Please share the " + tcp + " folder manually as " + newShareName
+                        string shareMsg = "Please share the " + sharePath + " folder manually as " + newShareName
                             + " with read/write access";
-                        MessageBox.Show(foo);
-                        logger.Debug(foo + " " + cnst);
+                        MessageBox.Show(shareMsg);
+                        logger.Debug(shareMsg + " " + shareRslt);
                     }
                 }
 
@@ -669,7 +667,7 @@ namespace ServTermInstall
                         ListLogMsg("*** Setup BralaVel");
                         string azip = outPath + "bralaVelSetup.zip";
                         string aunzipped = outPath + unzippedDir + "/connector";
-                        string bogusparam = "";
+                        string fileFilter = "";
 
                         FileInfo exeFinfo = null, msiFinfo = null, hulaExeFinfo = null;
                         FileInfo acExeFinfo = null;
@@ -712,7 +710,7 @@ namespace ServTermInstall
                         if (!setupFailed && !hulaClientFinfo.Exists)
                         {
                             ListLogMsg("... extracting connector");
-                            if (!DoExtract(clAzip, acfolder, bogusparam))
+                            if (!DoExtract(clAzip, acfolder, fileFilter))
                                 setupFailed = true;
                         }
 
@@ -737,7 +735,7 @@ namespace ServTermInstall
                         serverInstallStep = 325;
                         if (!setupFailed && doUnzip)
                         {
-                            if (!DoExtract(azip, aunzipped, bogusparam))
+                            if (!DoExtract(azip, aunzipped, fileFilter))
                                 setupFailed = true;
                         }
 
@@ -1083,8 +1081,8 @@ namespace ServTermInstall
                     if (!schemaFinfo.Exists && schemaOutFinfo.Exists)
                     {
                         serverInstallStep = 655;
-                        string bogusparam = "<SCHEMA_ZIP_PASSWORD>";
-                        if (!DoExtract(schemaOutFinfo.FullName, schemaFinfo.DirectoryName, "", bogusparam))
+                        string zipPass = "<SCHEMA_ZIP_PASSWORD>";
+                        if (!DoExtract(schemaOutFinfo.FullName, schemaFinfo.DirectoryName, "", zipPass))
                         {
                             logger.Debug("Cannot unzip " + schemaOutFinfo.FullName + " " + schemaFinfo.DirectoryName);
                             setupFailed = true;
@@ -1121,8 +1119,8 @@ namespace ServTermInstall
                     if (!empFinfo.Exists && empOutFinfo.Exists)
                     {
                         serverInstallStep = 670;
-                        string bogusparam = "";
-                        if (!DoExtract(empOutFinfo.FullName, empFinfo.DirectoryName, "", bogusparam))
+                        string zipPass = "";
+                        if (!DoExtract(empOutFinfo.FullName, empFinfo.DirectoryName, "", zipPass))
                         {
                             logger.Debug("Cannot unzip " + empOutFinfo.FullName + " " + empFinfo.DirectoryName);
                             setupFailed = true;
@@ -1149,10 +1147,10 @@ namespace ServTermInstall
                     LogXstep("*** Cleaning up temp files", serverInstallStep);
                     serverInstallStep = 800;
                     new DeleteSetupFiles(dirpath, "*.sql").Delete();
-                    string foobar = outPath + unzippedDir + "/Schema";
-                    new DeleteSetupFiles(foobar, "*.sql").Delete();
-                    foobar = outPath + "/";
-                    new DeleteSetupFiles(foobar, "dbSchema.zip").Delete();
+                    string cleanupDir = outPath + unzippedDir + "/Schema";
+                    new DeleteSetupFiles(cleanupDir, "*.sql").Delete();
+                    cleanupDir = outPath + "/";
+                    new DeleteSetupFiles(cleanupDir, "dbSchema.zip").Delete();
                 }
                 SetProgress(50);
 
@@ -1492,12 +1490,12 @@ namespace ServTermInstall
                 // clean up any extra files
                 if (sqlExeDestDir != null)
                 {
-                    string foobar = sqlExeDestDir;
-                    new DeleteSetupFiles(foobar, "*.sql", "log4net.dll", "mysql*.png", "SqlSetup.exe").Delete();
-                    foobar = outPath + unzippedDir + "/Schema";
-                    new DeleteSetupFiles(foobar, "*.sql").Delete();
-                    foobar = outPath + "/";
-                    new DeleteSetupFiles(foobar, "dbSchema.zip").Delete();
+                    string cleanupDir = sqlExeDestDir;
+                    new DeleteSetupFiles(cleanupDir, "*.sql", "log4net.dll", "mysql*.png", "SqlSetup.exe").Delete();
+                    cleanupDir = outPath + unzippedDir + "/Schema";
+                    new DeleteSetupFiles(cleanupDir, "*.sql").Delete();
+                    cleanupDir = outPath + "/";
+                    new DeleteSetupFiles(cleanupDir, "dbSchema.zip").Delete();
                 }
 
                 CopyTheLog(1);
