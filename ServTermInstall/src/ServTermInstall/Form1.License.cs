@@ -26,7 +26,7 @@ namespace ServTermInstall
 		  {
 			logger.Debug("Getting uninstaller");
 			string fn = "uninstall.zip";
-			string g1 = Path.Combine(Hula.Paths.AppRootDir, @"install\5_0_0_0\" + fn);                            
+			string zipPath = Path.Combine(Hula.Paths.AppRootDir, @"install\5_0_0_0\" + fn);                            
 			string tmp = Environment.GetEnvironmentVariable("TEMP");  
 			if(string.IsNullOrEmpty(tmp)) tmp = "C:\\TEMP";
 			string tmpDir = Path.Combine(tmp, "HULAUNINST");
@@ -47,7 +47,7 @@ namespace ServTermInstall
 			if (fromServer) isDown = true;
 			else
 			{
-			  if(!TalroLor.MyIO.DoesFileExist(g1)) isDown = true;
+			  if(!TalroLor.MyIO.DoesFileExist(zipPath)) isDown = true;
 			}
 			if (isDown)
 			{
@@ -56,7 +56,7 @@ namespace ServTermInstall
 			if (!setupFailed)
 			{
 			  istep = 30;
-			  if (!UnzipFile(g1, tmpDir, ""))
+			  if (!UnzipFile(zipPath, tmpDir, ""))
 			  {
 				setupFailed = true;
 			  }
@@ -801,52 +801,52 @@ namespace ServTermInstall
 		  bool ret = false;
 		  string fullZippath = sourcePath + zipfile;
 		  string fullUnzipdir = extractPath + unzippedDir;
-		  string zipPass = "";
+		  string fileFilter = "";
 		  try
 		  {
-			bool isOk1 = false;
-			bool isOk2 = false;
+			bool skipExtract = false;
+			bool skipMove = false;
 			FileInfo fi = new FileInfo(fullZippath);
 			if (Directory.Exists(fullUnzipdir))
 			{
 			  if (instance.AutoNoOnExist)
 			  {
 				myform.listBox1.Items.Add(extractPath+" already exists. Will not extract");
-				isOk1 = true;
+				skipExtract = true;
 			  }
 			  else
 			  {
 				DialogResult result1 =
 				  MessageBox.Show(extractPath + " already exists extract again?", "", MessageBoxButtons.YesNo);
-				if (result1 != DialogResult.Yes) isOk1 = true;
+				if (result1 != DialogResult.Yes) skipExtract = true;
 			  }
 			}
 			string dest1 = destDir + unzippedDir;
-			if (!isOk1)
+			if (!skipExtract)
 			{
 			  if (Directory.Exists(dest1))
 			  {
 				if (instance.AutoNoOnExist)
 				{
 				  myform.listBox1.Items.Add(extractPath+" already exists. Will not extract");
-				  isOk1 = true;
+				  skipExtract = true;
 				}
 				else
 				{
 				  DialogResult result1 =
 					MessageBox.Show(dest1 + " already exists extract again?", "", MessageBoxButtons.YesNo);
-				  if (result1 != DialogResult.Yes) isOk1 = true;
+				  if (result1 != DialogResult.Yes) skipExtract = true;
 				}
 			  }
 			}
-			if (!isOk1 && fi.Exists && Directory.Exists(extractPath))
+			if (!skipExtract && fi.Exists && Directory.Exists(extractPath))
 			{
 			  
 			  ICSharpCode.SharpZipLib.Zip.FastZip fastZip = new ICSharpCode.SharpZipLib.Zip.FastZip();
 			  fastZip.CreateEmptyDirectories = true;
 			  fastZip.RestoreDateTimeOnExtract = true;
 			  myform.StatusMsg("Extracting ..." + zipfile);
-			  fastZip.ExtractZip(fullZippath, extractPath, zipPass);
+			  fastZip.ExtractZip(fullZippath, extractPath, fileFilter);
 			}
 
 			if (Directory.Exists(dest1))
@@ -854,7 +854,7 @@ namespace ServTermInstall
 			  if (instance.AutoNoOnExist)
 			  {
 				myform.listBox1.Items.Add(dest1 + " already exists. Will not overwrite");
-				isOk2 = true;
+				skipMove = true;
 			  }
 			  else
 			  {
@@ -865,10 +865,10 @@ namespace ServTermInstall
 				  bool recursive = true;
 				  Directory.Delete(dest1, recursive);
 				}
-				else isOk2 = true;
+				else skipMove = true;
 			  }
 			}
-			if (!isOk2 && unzippedDir != null && unzippedDir.Length > 1
+			if (!skipMove && unzippedDir != null && unzippedDir.Length > 1
 			  && destDir != null && destDir.Length > 1)
 			{
 			  if (!Directory.Exists(dest1))
