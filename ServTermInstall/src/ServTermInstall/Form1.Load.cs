@@ -132,10 +132,8 @@ namespace ServTermInstall
 
             if (cmbRestType.Items.Count > 0) cmbRestType.SelectedIndex = 0;
 
-            // The item count is overwritten at once; the loop clears the caption of every tab
-            // page.
-            int maxTabpages = cmbRestType.Items.Count;
-            maxTabpages = tabControl1.TabCount;
+            // The loop clears the caption of every tab page.
+            int maxTabpages = tabControl1.TabCount;
             for (int i = 0; i < maxTabpages; i++)
             {
                 tabControl1.TabPages[i].Text = "";
@@ -178,7 +176,7 @@ namespace ServTermInstall
 
             // Forward slash is kept as typed; the install file is read only if the folder already
             // existed.
-            iniPath = Path.Combine(appRootDir, "install/"); ;
+            iniPath = Path.Combine(appRootDir, "install/");
             iniFname = Path.Combine(iniPath, "install.dat");
             if (!Directory.Exists(iniPath)) Directory.CreateDirectory(iniPath);
             else if (DoesFileExist(iniFname))
@@ -577,8 +575,8 @@ namespace ServTermInstall
         private void ConfirmT1NameChange()
         {
             string newName = tbT1Name.Text.Trim();
-            string oldName = ChangeComputerName(newName, false);
-            tbT1Name2.Text = tbT1Name.Text = oldName;
+            string finalName = ChangeComputerName(newName, false);
+            tbT1Name2.Text = tbT1Name.Text = finalName;
         }
 
         private void tbT1Name_KeyUp(object sender, KeyEventArgs e)
