@@ -77,10 +77,10 @@ namespace ServTermInstall
 
                 string cmdLine = sb.ToString();
 
-                bool useSOA = true;
-                bool showStdErr = false;
-                bool waitforend = true;
-                result = MyProcesses.RunCmd(exepath, cmdLine, useSOA, millisecs, showStdErr, waitforend, 0);
+                bool hide = true;
+                bool noMsgOnTimeout = false;
+                bool noLogParms = true;
+                result = MyProcesses.RunCmd(exepath, cmdLine, hide, millisecs, noMsgOnTimeout, noLogParms, 0);
                 Environment.SetEnvironmentVariable("PGPASSWORD", "");
 
                 string logmsg;
@@ -148,8 +148,8 @@ namespace ServTermInstall
 
                 string cmdLine = sb.ToString();
 
-                bool useSOA = true;
-                result = MyProcesses.RunCmd(exepath, cmdLine, useSOA, millisecs, false, true, 0);
+                bool hide = true;
+                result = MyProcesses.RunCmd(exepath, cmdLine, hide, millisecs, false, true, 0);
 
                 Environment.SetEnvironmentVariable("PGPASSWORD", "");
 
@@ -180,24 +180,24 @@ namespace ServTermInstall
                 // from just after "count" to the first digit reads the value. Example: " count
                 // \n-------\n    112\n" yields 112, so the schema exists.
                 string sres = "select count(*) from information_schema.tables where table_schema='public';";
-                string bah = RunPGSqlCmd(mysqlExePath, szRootUser, GetMySqlPass(),
+                string countOut = RunPGSqlCmd(mysqlExePath, szRootUser, GetMySqlPass(),
                     sres, szPOSDBName);
 
                 // find if the schema already exists
-                int cpos = bah.IndexOf("count");
+                int cpos = countOut.IndexOf("count");
                 // When "count" is not found past the first character, or nothing follows it, the
                 // schema is treated as absent.
-                if (cpos > 0 && bah.Length > cpos + 5)
+                if (cpos > 0 && countOut.Length > cpos + 5)
                 {
                     schemaexists = false;
-                    int blen = bah.Length;
+                    int blen = countOut.Length;
                     cpos += 5;
                     for (; cpos < blen; cpos++)
                     {
-                        char c1 = bah[cpos];
+                        char c1 = countOut[cpos];
                         if (c1 >= '0' && c1 <= '9')
                         {
-                            schemaexists = CUtils.atoi(bah, cpos) > 0;
+                            schemaexists = CUtils.atoi(countOut, cpos) > 0;
                             break;
                         }
                     }
@@ -707,7 +707,6 @@ namespace ServTermInstall
                 tbGaltenixId.Text = tbGaltenixId2.Text;
                 tbGaltenixKey.Text = tbGaltenixKey2.Text;
                 tbLocn.Text = tbLocn2.Text;
-                int cnt = cmbRestType2.Items.Count;
                 cmbRestType.SelectedIndex = cmbRestType2.SelectedIndex;
                 tbMySqlPassword.Text = tbMySqlPassword2.Text;
                 tbPosUserPassword.PasswordChar = tbPosUserPassword2.PasswordChar;
@@ -745,7 +744,6 @@ namespace ServTermInstall
                 tbGaltenixId2.Text = tbGaltenixId.Text;
                 tbGaltenixKey2.Text = tbGaltenixKey.Text;
                 tbLocn2.Text = tbLocn.Text;
-                int cnt = cmbRestType.Items.Count;
                 cmbRestType2.SelectedIndex = cmbRestType.SelectedIndex;
                 tbMySqlPassword2.Text = tbMySqlPassword.Text;
                 tbPosUserPassword2.PasswordChar = tbPosUserPassword.PasswordChar;
@@ -779,10 +777,10 @@ namespace ServTermInstall
             if (cbShowPasswords2.Checked)
             {
                 if (!mySqlPassIsFromReg())
-                    tbMySqlPassword2.PasswordChar = tbMySqlPassword.PasswordChar = (char)0;
+                    tbMySqlPassword2.PasswordChar = tbMySqlPassword.PasswordChar = '\0';
                 else tbMySqlPassword2.PasswordChar = tbMySqlPassword.PasswordChar = '?';
                 tbPosUserPassword2.PasswordChar = tbRetypedPassword2.PasswordChar =
-                    tbPosUserPassword.PasswordChar = tbRetypedPassword.PasswordChar = (char)0;
+                    tbPosUserPassword.PasswordChar = tbRetypedPassword.PasswordChar = '\0';
             }
             else
             {
@@ -825,19 +823,19 @@ namespace ServTermInstall
             if (progressMax > 0 && pPBar != null)
             {
                 Graphics g = pPBar.CreateGraphics();
-                SolidBrush blueBrush = new SolidBrush(Color.FromArgb(180, 180, 180));
-                g.FillRectangle(blueBrush, progressRect);
+                SolidBrush brush = new SolidBrush(Color.FromArgb(180, 180, 180));
+                g.FillRectangle(brush, progressRect);
                 progressVal = v;
                 if (progressVal > 0 && progressVal <= progressMax)
                 {
-                    blueBrush.Color = Color.FromArgb(250, 250, 250);
+                    brush.Color = Color.FromArgb(250, 250, 250);
                     // Multiplying before dividing keeps integer precision. Example: width 200, max
                     // 50, v 10 gives 2000 / 50 = 40 pixels.
                     int barwd = progressRect.Width * v / progressMax;
                     Rectangle rect1 = new Rectangle(progressOrigin, new Size(barwd, progressHt));
-                    g.FillRectangle(blueBrush, rect1);
+                    g.FillRectangle(brush, rect1);
                 }
-                blueBrush.Dispose();
+                brush.Dispose();
                 g.Dispose();
             }
         }
@@ -1006,7 +1004,7 @@ namespace ServTermInstall
             if (cbTermShowPass.Checked)
             {
                 tbHulaPosPass3.PasswordChar =
-                    tbHulaPosPass4.PasswordChar = (char)0;
+                    tbHulaPosPass4.PasswordChar = '\0';
             }
             else
             {
@@ -1027,7 +1025,7 @@ namespace ServTermInstall
         private void button6_Click_1(object sender, EventArgs e)
         {
             cbHaveServer.Checked = true;
-            tbHulaPosPass3.PasswordChar = (char)0;
+            tbHulaPosPass3.PasswordChar = '\0';
             SelectTabPage(4);
             tbT1Name3.Text = "";
         }
