@@ -303,7 +303,6 @@ namespace ServTermInstall
                     string fileFilter = "";
                     FileInfo checkFileInfo = null;
                     FileInfo bralaVelExeInfo = null;
-                    FileInfo bralaVelMsiInfo = null;
 
                     bool isPossibleOverWrite = true;
                     bool copySetup = false;
@@ -378,7 +377,7 @@ namespace ServTermInstall
                         checkFileInfo = new FileInfo(unzipDir + "/Setup.exe");
                         FileInfo srcFileInfo = new FileInfo(unzipDir + "/BralaVelSetup.msi");
                         string dest = ConcatPaths(appRootDir, "connector");
-                        bralaVelMsiInfo = new FileInfo(ConcatPathToFilename(dest, "BralaVel.exe"));
+                        bralaVelExeInfo = new FileInfo(ConcatPathToFilename(dest, "BralaVel.exe"));
                         if (checkFileInfo.Exists && srcFileInfo.Exists)
                         {
                             if (instance.AutoNoOnExist)
@@ -405,7 +404,7 @@ namespace ServTermInstall
                             if (copyClientExe) fz.ExtractZip(localClientZipPath, dest, fileFilter);
                             StatusMsg("");
                         }
-                            if (checkFileInfo.Exists && srcFileInfo.Exists && !bralaVelMsiInfo.Exists)
+                            if (checkFileInfo.Exists && srcFileInfo.Exists && !bralaVelExeInfo.Exists)
                             {
                             if (instance.UseMsiExec)
                             {
@@ -729,7 +728,7 @@ namespace ServTermInstall
 
                 where = 1240;
                 string installUser = UserInfo.GetLogonName();
-                int r = RegAccess.Put("InstallUser", installUser);
+                RegAccess.Put("InstallUser", installUser);
 
                 where = 1250;
 
@@ -781,7 +780,6 @@ namespace ServTermInstall
                 SetProgress(100);
 
                 ListLogMsg("*** FINISHED");
-                string status = "Finished:" + (!setupFailed ? "SUCCESS" : "ERROR");
                 SetTabPageSuccessOrFail();
                 this.btnDone.Enabled = true;
 
@@ -985,7 +983,7 @@ namespace ServTermInstall
         {
             bool ret = false;
             string shareResName = Hula.Paths.AppFolderShareName;
-            bool b1 = false;
+            bool copyErr = false;
             int rc = -1;       // no connection yet
             try
             {
@@ -1014,7 +1012,7 @@ namespace ServTermInstall
                             localTest = CUtils.BackSlashPathString(localTest);
                             if (CopyByFile(remTest, localTest) < 0)
                             {
-                                b1 = true;
+                                copyErr = true;
                                 break;
                             }
                         }
@@ -1022,7 +1020,7 @@ namespace ServTermInstall
                     }
 
 
-                    if (!b1)
+                    if (!copyErr)
                     {
                         // this also needs to be copied
                         string remoteShared = Hula.Paths.AppRemoteShareName(GetT1Name());
@@ -1041,18 +1039,18 @@ namespace ServTermInstall
                                 if (!Directory.Exists(localDir)) Directory.CreateDirectory(localDir);
                                 if (CopyByFile(remTest, localTest) < 0)
                                 {
-                                    b1 = true;
+                                    copyErr = true;
                                 }
                             }
                         }
                     }
-                    if (!b1) ret = true;
+                    if (!copyErr) ret = true;
                 }
             }
-            catch (Exception ix)
+            catch (Exception err)
             {
                 MyMessages.ErrMsg("Cannot connect to server.\nYou must set up the server first\nYou must allow the \\HulaPOS directory to be shared\n  for the workgroup\nYou must create the POS User with the same password\n  that you used on the server");
-                MyMessages.LogMsg("ConnectToT1andCopyApps():" + ix.Message);
+                MyMessages.LogMsg("ConnectToT1andCopyApps():" + err.Message);
             }
             finally
             {
