@@ -451,9 +451,9 @@ namespace ServTermInstall
         {
             bool ret = false;
 
-            string pgroot = MyIO.GetPostgresExePath('\0');
+            string psqlExe = MyIO.GetPostgresExePath('\0');
 
-            string ress = RunPGSqlCmd(pgroot, szRootUser, testpass, szShowDatabases, null);
+            string ress = RunPGSqlCmd(psqlExe, szRootUser, testpass, szShowDatabases, null);
 
             if (ress.IndexOf("database") > 0)           // look for Database string. Invalid pass string will come back as English
                 ret = true;
