@@ -28,7 +28,7 @@ namespace ServTermInstall
         {
             
             int serverInstallStep = 0;
-            string vs;
+            string posUserPass;
             string msg;
  
             try
@@ -52,7 +52,7 @@ namespace ServTermInstall
                 GetSetupData();
 
 
-                if (!ValidatePOSUserPasswords(out vs))
+                if (!ValidatePOSUserPasswords(out posUserPass))
                 {
                     return;
                 }
@@ -69,9 +69,9 @@ namespace ServTermInstall
                     }
 
                 }
-                if (vs.Length > 1)
+                if (posUserPass.Length > 1)
                 {
-                    iniFile.IniWriteValue("POSUSER", "PASS", vs);
+                    iniFile.IniWriteValue("POSUSER", "PASS", posUserPass);
                     iniChanges++;
                 }
                 if (iniChanges > 0)
