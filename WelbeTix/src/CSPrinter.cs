@@ -14,7 +14,7 @@ namespace WelbeTix
 		private bool useLocks=false;
 
 		/// <summary>
-		/// The file to which the os f or t is to be dumped
+		/// The file to which startPrintHashtable writes the output
 		/// </summary>
 		private FileInfo outputFile=null;
 
@@ -90,41 +90,39 @@ namespace WelbeTix
 
 		private void printObject(object t, int tab)
 		{
-			string Temp;
 			if (t is Hashtable)
 			{
-				this.debugln("{");
+				this.appendLine("{");
 				// The pre-increment makes the nested entries one tab deeper and the closing
 				// bracket one tab shallower.
 				this.printObject((Hashtable)t,++tab);
 				printTab(tab-1);
-				this.debug("}");
+				this.append("}");
 			}
 			else if (t is ArrayList)
 			{
-				this.debugln("(");
+				this.appendLine("(");
 				this.printObject((ArrayList)t,++tab);
 				printTab(tab-1);
-				this.debug(")");
+				this.append(")");
 			}
 			else if (t is string)
 			{
-				this.debug(quote((string)t));
+				this.append(quote((string)t));
 			}
 			else if (t is DateTime)
 			{
-				this.debug(this.formatDate((DateTime)t));
+				this.append(this.formatDate((DateTime)t));
 			}
 			else if(t is Double)
 			{
-				Temp = (String) t.ToString();
-				this.debug("<\"" + Temp + "\">");
+				this.append("<\"" + t.ToString() + "\">");
 			}
 			else
 			{
 				// Values such as bool are quoted as text, so true is written "True" and is read
 				// back as a string.
-				this.debug("\""+t.ToString()+"\"");
+				this.append("\""+t.ToString()+"\"");
 			}
 		}
 
@@ -142,7 +140,7 @@ namespace WelbeTix
 				this.printObject(eValues.Current, tab+1);
 				// Every list item is followed by a comma, including the last one, and CSParser
 				// accepts this.
-				debugln(",");
+				appendLine(",");
 			}
 		}
 
@@ -154,9 +152,9 @@ namespace WelbeTix
 				object key=eKeys.Current;
 				printTab(tab);
 				// Keys are always quoted, so integer keys are read back as strings.
-				debug(quote(key.ToString())+" = ");
+				append(quote(key.ToString())+" = ");
 				this.printObject(t[key],tab);
-				this.debugln(";");
+				this.appendLine(";");
 			}
 		}
 
@@ -169,12 +167,12 @@ namespace WelbeTix
 			return "\""+t.Replace("\\","\\\\").Replace("\"","\\\"")+"\"";
 		}
 
-		private void debugln(string t)
+		private void appendLine(string t)
 		{
-			this.debug(t+"\r\n");
+			this.append(t+"\r\n");
 		}
 
-		private void debug(string t)
+		private void append(string t)
 		{
 			stringToCopy.Append(t);
 		}
@@ -182,7 +180,7 @@ namespace WelbeTix
 		private void printTab(int no)
 		{
 			for (int i=0;i<no;i++)
-				this.debug("\t");
+				this.append("\t");
 		}
 
 
