@@ -18,8 +18,8 @@ namespace WelbeTix
 		public static System.DateTime currentDate(int offSet)
 		{
 			System.DateTime date = System.DateTime.Now;
-			TimeSpan hours = new TimeSpan(- offSet, 0, 0, 0);
-			System.DateTime currentDate = date.Add(hours);
+			TimeSpan days = new TimeSpan(- offSet, 0, 0, 0);
+			System.DateTime currentDate = date.Add(days);
 			return currentDate;
 		}
 		
@@ -35,7 +35,7 @@ namespace WelbeTix
 		/// <summary> Removes the empty strings from the list.</summary>
 		public static System.Collections.ArrayList eliminateEmptyStrings(System.Collections.ArrayList list)
 		{
-			for (int i = 0; i < (int) list.Count; i++)
+			for (int i = 0; i < list.Count; i++)
 			{
 				System.String str = list[i].ToString();
 				if (str.Equals(""))
@@ -56,7 +56,7 @@ namespace WelbeTix
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append("(\n");
-			for (int i = 0; i < (int) list.Count; i++)
+			for (int i = 0; i < list.Count; i++)
 			{
 				System.Object anItem = list[i];
 				sb.Append("\t" + anItem + "\n");
@@ -74,14 +74,14 @@ namespace WelbeTix
 		{
 			try
 			{
-				System.IO.StringReader in_Renamed = new System.IO.StringReader(value);
+				System.IO.StringReader reader = new System.IO.StringReader(value);
 				System.Collections.ArrayList lines = new System.Collections.ArrayList();
 				System.String line;
-				while ((line = in_Renamed.ReadLine()) != null)
+				while ((line = reader.ReadLine()) != null)
 				{
 					lines.Add(line);
 				}
-				in_Renamed.Close();
+				reader.Close();
 				return lines;
 			}
 			catch (System.IO.IOException e)
@@ -97,20 +97,20 @@ namespace WelbeTix
 		/// </param>
 		/// <returns> object signifying the list of elements in the input string
 		///</returns>
-		public static System.Collections.ArrayList convertStringToArray(System.String buffer, System.String token1)
+		public static System.Collections.ArrayList convertStringToArray(System.String buffer, System.String delimiters)
 		{
 			if (buffer == null)
 				return new System.Collections.ArrayList();
-			StringTokenizer token = new StringTokenizer(buffer, token1);
+			StringTokenizer tokenizer = new StringTokenizer(buffer, delimiters);
 			System.Collections.ArrayList list = new System.Collections.ArrayList();
-			while (token.HasMoreTokens())
+			while (tokenizer.HasMoreTokens())
 			{
-				list.Add(token.NextToken().Trim());
+				list.Add(tokenizer.NextToken().Trim());
 			}
 			return list;
 		}
 		
-		public static System.Collections.ArrayList getPartVectorForString(System.String str, int parts)
+		public static System.Collections.ArrayList getPartVectorForString(System.String str, int partLength)
 		{
 			System.Collections.ArrayList partVector = new System.Collections.ArrayList(10);
 			if (str.Length == 0)
@@ -118,12 +118,12 @@ namespace WelbeTix
 				partVector.Add(str);
 				return partVector;
 			}
-			int noOfElements = (int) System.Math.Ceiling((double) str.Length / parts);
+			int noOfElements = (int) System.Math.Ceiling((double) str.Length / partLength);
 			for (int i = 0; i < noOfElements - 1; i++)
 			{
-				partVector.Add(str.Substring(parts * i, parts * (i + 1) - parts * i));
+				partVector.Add(str.Substring(partLength * i, partLength * (i + 1) - partLength * i));
 			}
-			partVector.Add(str.Substring(parts * (noOfElements - 1), str.Length - parts * (noOfElements - 1)));
+			partVector.Add(str.Substring(partLength * (noOfElements - 1), str.Length - partLength * (noOfElements - 1)));
 			return partVector;
 		}
 		
@@ -201,12 +201,11 @@ namespace WelbeTix
 		{
 			char QUOTE = '"';
 			StreamWriter stream = new StreamWriter(file.FullName, false);
-			DataTable dt = table;
-			int count = dt.Columns.Count;
+			int count = table.Columns.Count;
 			int i = 0;
 			for (i = 0; i < count; i++)
 			{
-				stream.Write("" + QUOTE + dt.Columns[i] + QUOTE);
+				stream.Write("" + QUOTE + table.Columns[i] + QUOTE);
 				if (i < count - 1)
 				{
 					stream.Write(",");
@@ -214,7 +213,7 @@ namespace WelbeTix
 			}
 			stream.Write(stream.NewLine);
 			// Now write all the rows.
-			System.Collections.IEnumerator e = dt.Rows.GetEnumerator();
+			System.Collections.IEnumerator e = table.Rows.GetEnumerator();
 			while (e.MoveNext())
 			{
 				DataRow row = (DataRow) e.Current;
@@ -244,7 +243,6 @@ namespace WelbeTix
 			System.DateTime date;
 			StringTokenizer tokens = new StringTokenizer(fileName, ".");
 			System.String dateString = tokens.NextToken();
-			DateTimeFormatInfo defaultDateFormat = new CultureInfo("en-US", false).DateTimeFormat;
 			date = System.DateTime.ParseExact(dateString, "yyyyMMdd", null);
 			System.Console.WriteLine(date.ToString());
 			return date;
