@@ -42,21 +42,21 @@ namespace WelbeTix
 				{
 					System.Uri url = new System.Uri(urlAddress + ":" + portNumber + "/scripts/WebObjects.exe/" + applicationName + ".woa/wo/" + sessionID + "/" + i + ".0.3");
 					
-					HttpWebRequest huc = (HttpWebRequest)HttpWebRequest.Create(url);
+					HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
 					
-					SupportClass.URLConnectionSupport.SetRequestProperty(huc, "METHOD ", "POST");
+					SupportClass.URLConnectionSupport.SetRequestProperty(request, "METHOD ", "POST");
 					
-					System.IO.StreamWriter out_Renamed = new System.IO.StreamWriter(huc.GetRequestStream());
+					System.IO.StreamWriter writer = new System.IO.StreamWriter(request.GetRequestStream());
 					
-					out_Renamed.Write("&TOTAL_PART=" + stringsVector.Count);
+					writer.Write("&TOTAL_PART=" + stringsVector.Count);
 					// PART_INDEX is 1-based while the URL index is 0-based. For three parts that
 					// gives URLs ending 0.0.3 to 2.0.3 with PART_INDEX 1 to 3.
-					out_Renamed.Write("&PART_INDEX=" + (i + 1));
-					out_Renamed.Write("&FILE_CONTENT=" + HttpUtility.UrlDecode((System.String)stringsVector[i]));
-					out_Renamed.Write("&SUBMIT_FILE=submit");
+					writer.Write("&PART_INDEX=" + (i + 1));
+					writer.Write("&FILE_CONTENT=" + HttpUtility.UrlDecode((System.String)stringsVector[i]));
+					writer.Write("&SUBMIT_FILE=submit");
 					// The writer must be closed to flush the body before GetResponse is called.
-					out_Renamed.Close();
-					pageContent = CSUtils.stringValueFromStream(huc.GetResponse().GetResponseStream());
+					writer.Close();
+					pageContent = CSUtils.stringValueFromStream(request.GetResponse().GetResponseStream());
 				}
 			}
 			catch (System.Exception)
@@ -129,7 +129,7 @@ namespace WelbeTix
 			if (start < 0)
 				throw new System.SystemException(" SessionID not found " + txt);
 			
-			return txt.Substring(0, (start) - (0));
+			return txt.Substring(0, start);
 		}
 		/// <summary>
 		/// Maximum length of each part produced by getPartVectorForString in sendCommand.
