@@ -17,8 +17,7 @@ namespace WelbeTix
 		public static void  writeFile(FileInfo file, System.String data)
 		{
 			System.IO.FileStream io = new System.IO.FileStream(file.FullName, System.IO.FileMode.Create);
-			sbyte[] sbyteArray = SupportClass.ToSByteArray(SupportClass.ToByteArray(data));
-			byte[] bytes = SupportClass.ToByteArray(sbyteArray);
+			byte[] bytes = SupportClass.ToByteArray(data);
 			io.Write(bytes, 0, bytes.Length);
 			io.Flush();
 			io.Close();
@@ -100,10 +99,10 @@ namespace WelbeTix
 		/// <summary> Writes the hash table to the file.</summary>
 		public static void  writeHashTableToFile(FileInfo file, System.Collections.Hashtable hash)
 		{
-			System.IO.BinaryWriter out_Renamed = new System.IO.BinaryWriter(new System.IO.FileStream(file.FullName, System.IO.FileMode.Create));
-			SupportClass.Serialize(out_Renamed, hash);
-			out_Renamed.Flush();
-			out_Renamed.Close();
+			System.IO.BinaryWriter writer = new System.IO.BinaryWriter(new System.IO.FileStream(file.FullName, System.IO.FileMode.Create));
+			SupportClass.Serialize(writer, hash);
+			writer.Flush();
+			writer.Close();
 		}
 		
 		/// <summary> Reads a hash table from the file; returns null if it can not be read.</summary>
