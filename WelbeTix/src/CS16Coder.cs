@@ -67,7 +67,7 @@ namespace WelbeTix
 			for (int i = 0; i < (aString.Length / 2); i++)
 			{
 				retByte[i] = (sbyte) (16 * stringToInt(aString[2 * i]));
-				retByte[i] = (sbyte) (retByte[i] + (sbyte) stringToInt(aString[2 * i + 1]));
+				retByte[i] = (sbyte) (retByte[i] + stringToInt(aString[2 * i + 1]));
 				retByte[i] = (sbyte) (retByte[i] & 255);
 			}
 			return retByte;
@@ -202,11 +202,11 @@ namespace WelbeTix
 			{
 				ZipInputStream zis = new ZipInputStream(new MemoryStream(SupportClass.ToByteArray(CS16Coder.decodeBuffer(data))));
 				MemoryStream baos = new MemoryStream();
-				int buffLen = 0;
+				int inByte = 0;
 				ZipEntry ze = zis.GetNextEntry();
-				while ((buffLen = zis.ReadByte()) != - 1)
+				while ((inByte = zis.ReadByte()) != - 1)
 				{
-					baos.WriteByte((System.Byte) buffLen);
+					baos.WriteByte((System.Byte) inByte);
 				}
 				zis.Close();
 				return SupportClass.ToSByteArray(baos.ToArray());
