@@ -34,11 +34,10 @@ namespace WelbeTix
 		{
 			// Month and day have no padding, so 5 March 2024 gives ERROR_LOG_2024_3_5.txt.
 			this.logPath= logDirectory.FullName+"\\ERROR_LOG_"+DateTime.Now.Year+"_"+DateTime.Now.Month+"_"+DateTime.Now.Day+".txt";
-			string curTime = " " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
 			// OpenOrCreate together with a seek to the end appends, and the file is created on
 			// first use each day.
 			FileStream fr=new FileStream(this.logPath,FileMode.OpenOrCreate,FileAccess.ReadWrite);
-			StreamWriter sw=new StreamWriter((Stream) fr);
+			StreamWriter sw=new StreamWriter(fr);
 			sw.BaseStream.Seek(0,SeekOrigin.End);
 			sw.Write(msg );
 			sw.Flush();
@@ -54,7 +53,7 @@ namespace WelbeTix
 			this.logPath= logDirectory.FullName+"\\ERROR_LOG_"+DateTime.Now.Year+"_"+DateTime.Now.Month+"_"+DateTime.Now.Day+".txt";
 			string curTime = " " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
 			FileStream fr=new FileStream(this.logPath,FileMode.OpenOrCreate,FileAccess.ReadWrite);
-			StreamWriter sw=new StreamWriter((Stream) fr);
+			StreamWriter sw=new StreamWriter(fr);
 			sw.BaseStream.Seek(0,SeekOrigin.End);
 			logMsg = "[ " + curTime + " ] ";
 			logMsg += " : "+msg+"\r\n";
@@ -70,7 +69,7 @@ namespace WelbeTix
 			this.logPath = logDirectory.FullName + "\\ERROR_LOG_"+DateTime.Now.Year+"_"+DateTime.Now.Month+"_"+DateTime.Now.Day+".txt";
 			string curTime = " " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
 			FileStream fr = new FileStream(this.logPath,FileMode.OpenOrCreate,FileAccess.ReadWrite);
-			StreamWriter sw = new StreamWriter((Stream) fr);
+			StreamWriter sw = new StreamWriter(fr);
 			sw.BaseStream.Seek(0,SeekOrigin.End);
 			logMsg = "[ " + curTime + " ] DEBUG ";
 			logMsg += " : "+msg+"\r\n";
@@ -89,7 +88,7 @@ namespace WelbeTix
 			this.logPath= logDirectory.FullName + "\\ERROR_LOG_"+DateTime.Now.Year+"_"+DateTime.Now.Month+"_"+DateTime.Now.Day+".txt";
 			string curTime = " " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
 			FileStream fr=new FileStream(this.logPath,FileMode.OpenOrCreate,FileAccess.ReadWrite);
-			StreamWriter sw=new StreamWriter((Stream) fr);
+			StreamWriter sw=new StreamWriter(fr);
 			sw.BaseStream.Seek(0,SeekOrigin.End);
 			logMsg = "[ " + curTime + " ] STACK TRACE : \r\n\t\t";
 			logMsg  += " : "+msg+"\r\n";
