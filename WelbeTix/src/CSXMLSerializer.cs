@@ -55,13 +55,13 @@ namespace WelbeTix
 			w.Formatting = System.Xml.Formatting.Indented;
 			w.WriteStartElement("hashtable");
 			
-			System.Collections.IEnumerator tempEnumerator;
+			System.Collections.IEnumerator keys;
 			// Keys are copied into a list before they are enumerated. A null value throws here
 			// because GetType is called on it.
-			tempEnumerator = new System.Collections.ArrayList(hash.Keys).GetEnumerator();
-			while (tempEnumerator.MoveNext())
+			keys = new System.Collections.ArrayList(hash.Keys).GetEnumerator();
+			while (keys.MoveNext())
 			{
-				System.Object key = tempEnumerator.Current;
+				System.Object key = keys.Current;
 				w.WriteStartElement("entry");
 				// Each entry is written as a key element followed by either a vector element, a
 				// hashtable element or a single typed value element.
@@ -95,11 +95,11 @@ namespace WelbeTix
 		{
 			w.WriteStartElement("vector");
 			
-			System.Collections.IEnumerator tempEnumerator2;
-			tempEnumerator2 = array.GetEnumerator();
-			while (tempEnumerator2.MoveNext())
+			System.Collections.IEnumerator items;
+			items = array.GetEnumerator();
+			while (items.MoveNext())
 			{
-				System.Object o = tempEnumerator2.Current;
+				System.Object o = items.Current;
 				if (o.GetType().Name.Equals("Hashtable"))
 				{
 					// A nested Hashtable is written through the shared field w, not through the w
